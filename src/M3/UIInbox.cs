@@ -1,0 +1,106 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Collections;
+
+namespace M3
+{
+/// <summary>
+/// Show and allow claiming of notifications.
+/// </summary>
+public class UIInbox : UIM3
+{
+    // Reference to a prefab to instantiate for each notification in the player's inbox.
+    [Header("References")]
+    public GameObject inboxMessagePrefab;
+
+    // Reference to the container object the inbox messages spawn in.
+    [Header("Internals")]
+    public Transform messageContainer;
+
+    // An object that shows when the player has no messages.
+    public GameObject noMessagesIndicator;
+
+    List<GameObject> inboxMessageObjects = new List<GameObject>();
+
+    public override void OnGainFocus()
+    {
+        base.OnGainFocus();
+
+        Player player = Player.GetInstance();
+
+        // Clear the alert indicator.
+        player.SetHasSeenInbox(true);
+
+        // Marking the inbox as seen before the rebuild clears the menu alert even if the rebuild
+        // returns early.
+        OnGetNotifications( player.GetNotifications() );
+    }
+
+    void OnGetNotifications(IList<PlatformNotification> notifications)
+    {
+        if (null == messageContainer || null == inboxMessagePrefab)
+        {
+            return;
+        }
+
+        // Existing rows are reused in order and extra rows are hidden, so the row count only
+        // grows; e.g. 5 rows and 3 notices leave 3 rows shown and 2 hidden.
+        int currentObjectCount = inboxMessageObjects.Count;
+        int received = notifications.Count;
+        for (int i = 0; i < currentObjectCount || i < received; ++i)
+        {
+            PlatformNotification n = null;
+            if (i < received)
+            {
+                n = notifications[i];
+            }
+
+            GameObject o = null;
+            if (i < currentObjectCount)
+            {
+                o = inboxMessageObjects[i];
+            }
+
+            if (n != null)
+            {
+                if (null == o)
+                {
+                    // New rows are added at the end, so row i always lines up with notification i.
+                    o = Instantiate(inboxMessagePrefab) as GameObject;
+                    o.transform.SetParent(messageContainer, false);
+                    inboxMessageObjects.Add(o);
+                }
+                else
+                {
+                    o.SetActive(true);
+                }
+
+                UIInboxMessage message = o.GetComponent<UIInboxMessage>();
+                if (message != null)
+                {
+                    message.notification = n;
+                    message.Reload();
+                }
+            }
+            else
+            {
+                if (o != null)
+                {
+                    // Hidden rows stay as children of the container and are not destroyed.
+                    o.SetActive(false);
+                }
+            }
+        }
+    }
+
+    void Update()
+    {
+        if (noMessagesIndicator != null)
+        {
+            // childCount includes hidden rows, so the indicator only shows when the container has
+            // no children at all.
+            noMessagesIndicator.SetActive(messageContainer.childCount == 0);
+        }
+    }
+}
+} /* namespace M3 */
