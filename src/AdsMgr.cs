@@ -3,9 +3,11 @@ using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Ionic.Zlib;
 using UnityEngine.UI;
+using LitJson;
 
 
 /// <summary>
@@ -24,23 +26,32 @@ public class AdsMgr {
 	static Dictionary<string, string> imageRedirectMap;
 
 	public static IEnumerator Init(IDictionary mapping, Action callback) {
+		Directory.CreateDirectory(GetDirPath());
+		imageUrlMap = new Dictionary<string, string>();
+		imageRedirectMap = new Dictionary<string, string>();
 		// Holds full paths; referenced files are taken out, and the leftovers are only logged
 		// here, never deleted.
 		HashSet<string> removeFiles = new HashSet<string>(Directory.GetFiles(GetDirPath()));	// Scans the current contents of the dir
 		
 		foreach( string key in mapping.Keys) {
-			if( mapping[key] is ArrayList ) {
-				foreach( Dictionary<string, object> pair in (ArrayList) mapping[key])
+			if( mapping[key] is IList ) {
+				foreach( Dictionary<string, object> pair in (IList) mapping[key]) {
 					removeFiles.Remove( GetFilePath((string) pair["image_url"]) );
+					AddImage(pair);
+				}
 			} else if (mapping[key] is Dictionary<string, object>) {
 				Dictionary<string, object> pair = (Dictionary<string, object>) mapping[key];
 				removeFiles.Remove( GetFilePath((string) pair["image_url"]) );
+				AddImage(pair);
 			} else
 				Debug.LogWarning("unexpected type: "+mapping[key].GetType());
 		}
 		
 		foreach (string file in removeFiles)
 			Debug.Log("file: "+file+" exists but is no longer referenced in the JSON.");
+
+		// The key order here sets the rotation order used by NextAd and CurrentAdLink.
+		filenames = new List<string>(imageUrlMap.Keys);
 
 		HashSet<string> newFiles = new HashSet<string>();
 		
@@ -53,7 +64,7 @@ public class AdsMgr {
 		FileInfo[] files = dirInfo.GetFiles( "ads.json" );
 		
 		if (files.Length > 0) {
-			
+			AdsMgr.mapping = (Dictionary<string, object>) Altitude.Game.Json.Deserialize(File.ReadAllText(files[0].FullName));
 			// When ads.json exists and the passed mapping matches the stored one, no download or
 			// cleanup runs; the callback still fires and isReady is set.
 			if ( MappingsAreEqual(mapping, AdsMgr.mapping ) ) {
@@ -63,11 +74,11 @@ public class AdsMgr {
 				yield break;
 			}
 		}
-		
+		AdsMgr.mapping = (Dictionary<string, object>) mapping;
 		
 		foreach( string key in AdsMgr.mapping.Keys) {
-			if( AdsMgr.mapping[key] is ArrayList ) {
-				foreach( Dictionary<string, object> pair in (ArrayList) AdsMgr.mapping[key])
+			if( AdsMgr.mapping[key] is IList ) {
+				foreach( Dictionary<string, object> pair in (IList) AdsMgr.mapping[key])
 					newFiles.Add( GetFilePath((string) pair["image_url"]) );
 			} else if (AdsMgr.mapping[key] is Dictionary<string, object>) {
 				Dictionary<string, object> pair = (Dictionary<string, object>) AdsMgr.mapping[key];
@@ -83,7 +94,7 @@ public class AdsMgr {
 				string imageUrl = (string) (mapping[key]);
 				
 				string pathToImageFile = GetFilePath(imageUrl);
-				if (!System.IO.File.Exists(pathToImageFile))
+				if (System.IO.File.Exists(pathToImageFile))
 				{
 					continue;
 				}
@@ -93,12 +104,12 @@ public class AdsMgr {
 				yield return req;
 				Debug.Log (imageUrl + " downloaded.");
 				dlQueue.Add (req);
-			} else if ( mapping[key] is ArrayList ) {
-				foreach( Dictionary<string, object> pair in (ArrayList) AdsMgr.mapping[key]) {
+			} else if ( mapping[key] is IList ) {
+				foreach( Dictionary<string, object> pair in (IList) AdsMgr.mapping[key]) {
 					string imageUrl = (string) (pair["image_url"]);
 					
 					string pathToImageFile = GetFilePath(imageUrl);
-					if (!System.IO.File.Exists(pathToImageFile))
+					if (System.IO.File.Exists(pathToImageFile))
 						continue;
 					WWW req = new WWW (imageUrl);
 					yield return req;
@@ -110,7 +121,7 @@ public class AdsMgr {
 				string imageUrl = (string) (pair["image_url"]);
 				
 				string pathToImageFile = GetFilePath(imageUrl);
-				if (!System.IO.File.Exists(pathToImageFile))
+				if (System.IO.File.Exists(pathToImageFile))
 				{
 					continue;
 				}
@@ -139,8 +150,6 @@ public class AdsMgr {
 			writer.Close();
 		}
 		
-		// The key order here sets the rotation order used by NextAd and CurrentAdLink.
-		filenames = new List<string>(imageUrlMap.Keys);
 		isReady = true;
 		callback ();
 	}
@@ -163,9 +172,11 @@ public class AdsMgr {
 		if (dict1.Count != dict2.Count)
 			return false;
 		
-		// Keys are taken from dict1 only; with equal counts, a differing key set shows up as a
-		// lookup in dict2. Non-dictionary values compare by ToString, so 1 and "1" count as equal.
+		// Keys are taken from dict1 only; with equal counts, a key missing from dict2 means a
+		// differing key set. Non-dictionary values compare by ToString, so 1 and "1" count as equal.
 		foreach (object key in dict1.Keys) {
+			if (!dict2.Contains(key))
+				return false;
 			object val1 = dict1 [key];
 			object val2 = dict2 [key];
 			
@@ -258,6 +269,14 @@ public class AdsMgr {
 	}
 	
 	static string GetFilePath (string filename) {
-		return Path.Combine (GetDirPath (), filename);
+		return Path.Combine (GetDirPath (), Path.GetFileName (filename));
+	}
+
+	static void AddImage (Dictionary<string, object> pair) {
+		string imageUrl = (string) pair["image_url"];
+		object link;
+		pair.TryGetValue ("redirect_url", out link);
+		imageUrlMap[Path.GetFileName (imageUrl)] = imageUrl;
+		imageRedirectMap[Path.GetFileName (imageUrl)] = (string) link;
 	}
 }

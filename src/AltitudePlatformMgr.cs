@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Security.Cryptography;
 using Ionic.Zlib;
-using ALTMiniJSON;
+using Altitude.Game;
 
 /// <summary>
 /// Singleton MonoBehaviour that survives scene loads; every Api* call runs through coroutines on

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ALTMiniJSON;
+using Altitude.Game;
 using UnityEngine.UI;
 
 public class InputHandlerExampleScript : MonoBehaviour 
@@ -13,7 +13,12 @@ public class InputHandlerExampleScript : MonoBehaviour
     }
 
     public void registerPlayer(string username) {
-
+        WWWForm form = new WWWForm();
+        form.AddField("username", username);
+        form.AddField("first_resend", 1);
+        HTTP.Request request = new HTTP.Request("POST", AltitudePlatformConfig.Instance.AltitudeURL + "/player/", form);
+        request.AddHeader("Authorization", "Bearer " + PlayerPrefs.GetString(PlatformPrefsTypes.AccessToken));
+        request.Send(CreateUserCallback);
     }
 
     /// <summary>

@@ -297,9 +297,9 @@ namespace M3
                     AltitudePlatformMgr.SyncResponse response
                 )
                 {
-                    bool isSuccessfulGameSave = (response & AltitudePlatformMgr.SyncResponse.SaveFile) > 0;
+                    bool isSuccessfulGameSave = (response & AltitudePlatformMgr.SyncResponse.GameDataSuccess) > 0;
                     // With no audit data there is nothing to lose, so it counts as delivered.
-                    bool isSuccessfulAudit = auditLog == null || (response & AltitudePlatformMgr.SyncResponse.Audit) > 0;
+                    bool isSuccessfulAudit = auditLog == null || (response & AltitudePlatformMgr.SyncResponse.AuditLogSuccess) > 0;
                     
                     bool isSuccess = isSuccessfulGameSave;
                     

@@ -39,8 +39,7 @@ namespace M3
 
 			if (minuteRefillRateText != null)
 			{
-				// The value is divided by 60 but labelled as hours in the format.
-				double hours = PlayerConfig.SecondsPerXGems/60d;
+				double hours = PlayerConfig.SecondsPerXGems/3600d;
 				minuteRefillRateText.text = string.Format (hourRefillRateFormat, hours.ToString() );
 			}
 

@@ -61,7 +61,7 @@ public class UIGameOver : UIM3
     {
         // This reloads the current scene, so the game restarts without passing through the menu or
         // any energy check.
-        Application.LoadLevel(Application.loadedLevel);
+        Game.GetSceneMgr().Load(Application.loadedLevelName);
     }
 
     public override void OnGainFocus()

@@ -1,0 +1,8 @@
+// Stand-in for the game's missing BundleInfo.
+/// <summary>
+/// The game's bundle version, "major.minor.patch".
+/// </summary>
+public class BundleInfo
+{
+    public static string Version = "1.0.0";
+}

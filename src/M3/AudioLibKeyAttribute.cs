@@ -1,0 +1,10 @@
+// Stand-in for the game's missing AudioLibKeyAttribute.
+using UnityEngine;
+
+namespace M3
+{
+	/// <summary>
+	/// Editor hint: a string field holding a key of the AudioLib.
+	/// </summary>
+	public class AudioLibKeyAttribute : PropertyAttribute {}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the game's missing AuditItemCode.
+namespace M3
+{
+	/// <summary>
+	/// The balance an audit entry changes.
+	/// </summary>
+	public enum AuditItemCode
+	{
+		Coin,
+		Gem,
+		Energy
+	}
+}

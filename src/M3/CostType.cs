@@ -1,0 +1,13 @@
+// Stand-in for the game's missing CostType.
+namespace M3
+{
+	/// <summary>
+	/// The currency a price or reward is paid in.
+	/// </summary>
+	public enum CostType
+	{
+		Coin,
+		Energy,
+		Gem
+	}
+}

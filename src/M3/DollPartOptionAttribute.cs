@@ -1,0 +1,10 @@
+// Stand-in for the game's missing DollPartOptionAttribute.
+using UnityEngine;
+
+namespace M3
+{
+	/// <summary>
+	/// Editor hint: a string field holding a DollPartOption id.
+	/// </summary>
+	public class DollPartOptionAttribute : PropertyAttribute {}
+}

@@ -1,0 +1,52 @@
+// Stand-in for Unity's engine API: Time, following the real clock (Engine.Skip moves it forward).
+namespace UnityEngine
+{
+	public static class Time
+	{
+		static float scale = 1f;
+
+		/// <summary>Scaled seconds since the start, as of this frame.</summary>
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+		public static int frameCount { get; private set; }
+		public static float fixedDeltaTime = 0.02f;
+
+		static float levelLoadTime;
+
+		public static float timeScale
+		{
+			get { return scale; }
+			set { scale = value; }
+		}
+
+		/// <summary>Real seconds since the start (or the last Engine.Reset), between frames too.</summary>
+		public static float realtimeSinceStartup
+		{
+			get { return Engine.Now; }
+		}
+
+		internal static void BeginFrame(float realDelta)
+		{
+			frameCount++;
+			unscaledDeltaTime = realDelta;
+			unscaledTime += realDelta;
+			deltaTime = realDelta * scale;
+			time += deltaTime;
+		}
+
+		internal static void LevelLoaded()
+		{
+			levelLoadTime = time;
+		}
+
+		internal static void Reset()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+			frameCount = 0;
+			scale = 1f;
+		}
+	}
+}
