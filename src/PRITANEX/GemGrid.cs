@@ -132,6 +132,14 @@ namespace PRITANEX
             return gems[x, y];
         }
 
+        /// <summary>
+        /// True while a move resolves, the board shuffles or it first falls in; swaps are refused then.
+        /// </summary>
+        public bool GetIsBusy()
+        {
+            return isResolving;
+        }
+
         public int GetMysteryBoxesCollected()
         {
             return mysteryBoxesCollected;

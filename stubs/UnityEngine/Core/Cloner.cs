@@ -18,7 +18,7 @@ namespace UnityEngine
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform), typeof(ScriptableObject) };
 
-		internal static Object Clone(Object original, Transform parent, bool worldPositionStays, (Vector3 position, Quaternion rotation)? placement)
+		internal static Object Clone(Object original, Vector3? position)
 		{
 			if (Object.IsNull(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -45,13 +45,8 @@ namespace UnityEngine
 				else
 					CopyFields(from, to, map);
 			}
-			if (parent != null)
-				root.transform.SetParent(parent, worldPositionStays);
-			if (placement.HasValue)
-			{
-				root.transform.position = placement.Value.position;
-				root.transform.rotation = placement.Value.rotation;
-			}
+			if (position.HasValue)
+				root.transform.position = position.Value;
 			if (source.activeSelfFlag)
 				root.SetActive(true);
 			return (Object)map[original];
@@ -61,7 +56,7 @@ namespace UnityEngine
 		static GameObject CloneTree(Transform source, Dictionary<object, object> map, List<(Component, Component)> pairs)
 		{
 			GameObject from = source.gameObject;
-			GameObject go = new GameObject(from.name, source is RectTransform) { tag = from.tag, layer = from.layer };
+			GameObject go = new GameObject(from.name, source is RectTransform) { tag = from.tag };
 			map[from] = go;
 			foreach (Component c in from.components)
 			{
@@ -103,7 +98,7 @@ namespace UnityEngine
 					continue;
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
-					if (!f.IsNotSerialized)
+					if (!f.IsDefined(typeof(NonSerializedAttribute), false))
 						f.SetValue(to, CloneValue(f.GetValue(from), map));
 				}
 			}

@@ -1,51 +1,28 @@
-// Stand-in for Unity's engine API: Debug, writing to the console and to Application.logMessageReceived.
+// Stand-in for Unity's engine API: Debug, writing to the console.
 using System;
 
 namespace UnityEngine
 {
-	public enum LogType
-	{
-		Error,
-		Assert,
-		Warning,
-		Log,
-		Exception
-	}
-
 	public static class Debug
 	{
-		static void Write(LogType type, object message)
+		public static void Log(object message)
 		{
-			string text = message == null ? "Null" : message.ToString();
-			if (type == LogType.Log)
-				Console.WriteLine(text);
-			else
-				Console.WriteLine(type + ": " + text);
-			Application.RaiseLog(text, type);
+			Console.WriteLine(message);
 		}
 
-		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-		public static void LogWarning(object message) { Write(LogType.Warning, message); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogError(object message) { Write(LogType.Error, message); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-
-		public static void Assert(bool condition)
+		public static void LogWarning(object message)
 		{
-			if (!condition)
-				Write(LogType.Assert, "Assertion failed");
+			Console.WriteLine("Warning: " + message);
 		}
 
-		public static void Assert(bool condition, object message)
+		public static void LogError(object message)
 		{
-			if (!condition)
-				Write(LogType.Assert, message);
+			Console.WriteLine("Error: " + message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Console.WriteLine("Exception: " + exception);
 		}
 	}
 }

@@ -11,9 +11,8 @@ using System.Threading;
 namespace UnityEngine
 {
 	/// <summary>
-	/// The host loop. A frame runs Start (for behaviours not started yet), Update, coroutines,
-	/// LateUpdate, the actions posted from other threads, then the end of the frame: WaitForEndOfFrame coroutines,
-	/// destroys and a pending scene load.
+	/// The host loop. A frame runs Start (for behaviours not started yet), Update, coroutines, the actions posted
+	/// from other threads, then the end of the frame: WaitForEndOfFrame coroutines, destroys and a pending scene load.
 	/// </summary>
 	public static class Engine
 	{
@@ -48,11 +47,17 @@ namespace UnityEngine
 		{
 			get
 			{
-				string path = persistentDataPath ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "UnityGame");
+				string path = DataPath;
 				System.IO.Directory.CreateDirectory(path);
 				return path;
 			}
 			set { persistentDataPath = value; }
+		}
+
+		/// <summary>The data path, without creating the folder.</summary>
+		internal static string DataPath
+		{
+			get { return persistentDataPath ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityGame"); }
 		}
 
 		internal static float Now
@@ -110,11 +115,6 @@ namespace UnityEngine
 					Messages.Message(mb, "Update");
 			}
 			RunCoroutines(false);
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-			{
-				if (mb.started && !mb.destroyed && mb.isActiveAndEnabled)
-					Messages.Message(mb, "LateUpdate");
-			}
 			for (int n = posted.Count; n > 0 && posted.TryDequeue(out Action action); n--)
 			{
 				try
@@ -358,10 +358,10 @@ namespace UnityEngine
 				go.transform.parentTransform?.children.Remove(go.transform);
 				foreach (Transform t in all)
 				{
+					objects.Remove(t.gameObject);
 					foreach (Component c in t.gameObject.components)
 						c.destroyed = true;
 					t.gameObject.destroyed = true;
-					objects.Remove(t.gameObject);
 				}
 			}
 			else if (obj is Transform)
@@ -375,8 +375,8 @@ namespace UnityEngine
 					Disable(mb);
 					Ended(mb);
 				}
-				c.destroyed = true;
 				c.gameObject.components.Remove(c);
+				c.destroyed = true;
 			}
 			else
 			{
@@ -439,7 +439,7 @@ namespace UnityEngine
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
-				if (co.owner == owner && !co.done && which(co))
+				if (ReferenceEquals(co.owner, owner) && !co.done && which(co))
 					co.done = true;
 			}
 		}
@@ -565,7 +565,6 @@ namespace UnityEngine
 			foreach (GameObject go in objects.Where(o => o.transform.parentTransform == null && !o.keepOnLoad).ToArray())
 				DestroyNow(go);
 			Application.SetLoaded(index, name ?? "");
-			Time.LevelLoaded();
 			if (index >= 0 && index < scenes.Count)
 			{
 				try

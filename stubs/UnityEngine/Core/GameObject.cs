@@ -204,6 +204,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		}
 	}
 }

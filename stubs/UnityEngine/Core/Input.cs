@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
@@ -39,8 +38,6 @@ namespace UnityEngine
 		static Touch[] hostTouches = new Touch[0];
 		static Touch[] frameTouches = new Touch[0];
 		static Vector3 hostMouse;
-
-		public static bool multiTouchEnabled = true;
 
 		// ---- host side ----
 
@@ -101,9 +98,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && lastKeys.Contains(key); }
-
-		public static bool anyKey { get { return keys.Count > 0 || buttons.Any(b => b); } }
-		public static bool anyKeyDown { get { return keys.Any(k => !lastKeys.Contains(k)) || Enumerable.Range(0, 3).Any(GetMouseButtonDown); } }
 
 		public static int touchCount { get { return frameTouches.Length; } }
 		public static Touch[] touches { get { return frameTouches.ToArray(); } }

@@ -4,8 +4,8 @@ using System.Collections;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Base of game scripts. The engine sends Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy
-	/// and OnLevelWasLoaded by name, public or not.
+	/// Base of game scripts. The engine sends Awake, OnEnable, Start, Update, OnDisable, OnDestroy and
+	/// OnLevelWasLoaded by name, public or not; an IEnumerator Start runs as a coroutine.
 	/// </summary>
 	public class MonoBehaviour : Behaviour
 	{
@@ -32,6 +32,5 @@ namespace UnityEngine
 		{
 			Engine.StopCoroutines(this, c => true);
 		}
-
 	}
 }

@@ -79,11 +79,6 @@ namespace UnityEngine
 			Destroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -93,37 +88,18 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Cloner.Clone(original, null, false, null);
+			return Cloner.Clone(original, null);
 		}
 
+		/// <summary>A clone placed at position (there is no rotation here).</summary>
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return Cloner.Clone(original, null, false, (position, rotation));
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Clone(original, parent, true, (position, rotation));
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace = false)
-		{
-			return Cloner.Clone(original, parent, instantiateInWorldSpace, null);
+			return Cloner.Clone(original, position);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Cloner.Clone(original, null, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Cloner.Clone(original, null, false, (position, rotation));
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
-		{
-			return (T)Cloner.Clone(original, parent, worldPositionStays, null);
+			return (T)Cloner.Clone(original, null);
 		}
 
 		/// <summary>The first object of the type on an active GameObject, or null.</summary>

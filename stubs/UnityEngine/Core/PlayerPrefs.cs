@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		static string FilePath
 		{
-			get { return Path.Combine(Engine.PersistentDataPath, "PlayerPrefs.json"); }
+			get { return Path.Combine(Engine.DataPath, "PlayerPrefs.json"); }
 		}
 
 		static Dictionary<string, object> Values

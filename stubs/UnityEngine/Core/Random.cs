@@ -3,20 +3,7 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static System.Random random = new System.Random();
-		static int seedValue;
-
-		public static int seed
-		{
-			get { return seedValue; }
-			set { InitState(value); }
-		}
-
-		public static void InitState(int seed)
-		{
-			seedValue = seed;
-			random = new System.Random(seed);
-		}
+		static readonly System.Random random = new System.Random();
 
 		/// <summary>A float from 0 to 1, both included.</summary>
 		public static float value
@@ -34,15 +21,6 @@ namespace UnityEngine
 		public static float Range(float min, float max)
 		{
 			return min + (max - min) * value;
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-			}
 		}
 	}
 }

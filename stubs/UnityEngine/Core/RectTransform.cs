@@ -14,14 +14,6 @@ namespace UnityEngine
 			Vertical
 		}
 
-		public enum Edge
-		{
-			Left,
-			Right,
-			Top,
-			Bottom
-		}
-
 		Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
 		Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
 		Vector2 pivotValue = new Vector2(0.5f, 0.5f);
@@ -144,17 +136,6 @@ namespace UnityEngine
 			Vector2 s = this.sizeDeltaValue;
 			s[i] = size - this.ParentRect.size[i] * (this.anchorMaxValue[i] - this.anchorMinValue[i]);
 			this.sizeDeltaValue = s;
-		}
-
-		/// <summary>The four corners in world space (bottom left, top left, top right, bottom right).</summary>
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = this.rect;
-			Vector3 p = this.position;
-			fourCornersArray[0] = p + new Vector3(r.xMin, r.yMin);
-			fourCornersArray[1] = p + new Vector3(r.xMin, r.yMax);
-			fourCornersArray[2] = p + new Vector3(r.xMax, r.yMax);
-			fourCornersArray[3] = p + new Vector3(r.xMax, r.yMin);
 		}
 	}
 }

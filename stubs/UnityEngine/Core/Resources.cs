@@ -84,23 +84,9 @@ namespace UnityEngine
 		}
 
 		/// <summary>Every object of the type, inactive ones included (GameObjects, components, ScriptableObjects).</summary>
-		public static Object[] FindObjectsOfTypeAll(Type type)
-		{
-			return Engine.AllObjects(type, true).ToArray();
-		}
-
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object
 		{
 			return Engine.AllObjects(typeof(T), true).Cast<T>().ToArray();
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			return new AsyncOperation { done = true };
 		}
 
 		internal static void Reset()
@@ -121,7 +107,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+					if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
 						yield return f;
 				}
 			}

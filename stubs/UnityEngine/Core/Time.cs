@@ -8,13 +8,7 @@ namespace UnityEngine
 		/// <summary>Scaled seconds since the start, as of this frame.</summary>
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime = 0.02f;
-
-		static float levelLoadTime;
 
 		public static float timeScale
 		{
@@ -31,20 +25,13 @@ namespace UnityEngine
 		internal static void BeginFrame(float realDelta)
 		{
 			frameCount++;
-			unscaledDeltaTime = realDelta;
-			unscaledTime += realDelta;
 			deltaTime = realDelta * scale;
 			time += deltaTime;
 		}
 
-		internal static void LevelLoaded()
-		{
-			levelLoadTime = time;
-		}
-
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+			time = deltaTime = 0f;
 			frameCount = 0;
 			scale = 1f;
 		}

@@ -5,12 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum Space
-	{
-		World,
-		Self
-	}
-
 	/// <summary>
 	/// Place of a GameObject in the hierarchy. Positions add up the parents' positions (no rotation or scale math).
 	/// </summary>
@@ -19,7 +13,6 @@ namespace UnityEngine
 		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 		Vector3 localPositionValue;
-		Quaternion localRotationValue = Quaternion.identity;
 		Vector3 localScaleValue = Vector3.one;
 
 		internal Transform()
@@ -35,7 +28,6 @@ namespace UnityEngine
 		internal virtual void CopyFrom(Transform other)
 		{
 			this.localPositionValue = other.localPositionValue;
-			this.localRotationValue = other.localRotationValue;
 			this.localScaleValue = other.localScaleValue;
 		}
 
@@ -51,32 +43,20 @@ namespace UnityEngine
 			set { this.LocalPos = this.parentTransform == null ? value : value - this.parentTransform.position; }
 		}
 
-		public Quaternion localRotation
-		{
-			get { return this.localRotationValue; }
-			set { this.localRotationValue = value; }
-		}
-
-		public Quaternion rotation
-		{
-			get { return this.parentTransform == null ? this.localRotationValue : this.parentTransform.rotation * this.localRotationValue; }
-			set { this.localRotationValue = this.parentTransform == null ? value : Quaternion.Inverse(this.parentTransform.rotation) * value; }
-		}
-
 		public Vector3 localScale
 		{
 			get { return this.localScaleValue; }
 			set { this.localScaleValue = value; }
 		}
 
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+		public void Translate(Vector3 translation)
 		{
 			this.position += translation;
 		}
 
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
+		public void Translate(float x, float y, float z)
 		{
-			this.Translate(new Vector3(x, y, z), relativeTo);
+			this.Translate(new Vector3(x, y, z));
 		}
 
 		public Transform parent
@@ -101,27 +81,13 @@ namespace UnityEngine
 			if (parent == this.parentTransform)
 				return;
 			Vector3 world = this.position;
-			Quaternion worldRotation = this.rotation;
 			bool wasActive = this.gameObject.activeInHierarchy;
 			this.parentTransform?.children.Remove(this);
 			this.parentTransform = parent;
 			parent?.children.Add(this);
 			if (worldPositionStays)
-			{
 				this.position = world;
-				this.rotation = worldRotation;
-			}
 			Engine.ActiveChanged(this.gameObject, wasActive);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform)
-			{
-				if (t == parent)
-					return true;
-			}
-			return false;
 		}
 
 		public int childCount
@@ -164,16 +130,6 @@ namespace UnityEngine
 			List<Transform> list = this.parentTransform.children;
 			list.Remove(this);
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsLastSibling()
-		{
-			this.SetSiblingIndex(int.MaxValue);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			this.SetSiblingIndex(0);
 		}
 
 		public IEnumerator GetEnumerator()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine API: Vector2, Vector3 and Quaternion.
+// Stand-in for Unity's engine API: Vector2, Vector3 and Quaternion (no rotation math: only identity is used).
 using System;
 
 namespace UnityEngine
@@ -17,10 +17,6 @@ namespace UnityEngine
 
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
-		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public float this[int index]
 		{
@@ -38,28 +34,11 @@ namespace UnityEngine
 
 		public float sqrMagnitude { get { return this.x * this.x + this.y * this.y; } }
 		public float magnitude { get { return Mathf.Sqrt(this.sqrMagnitude); } }
-
-		public Vector2 normalized
-		{
-			get
-			{
-				float m = this.magnitude;
-				return m > 1E-05f ? this / m : zero;
-			}
-		}
-
-		public void Normalize()
-		{
-			this = this.normalized;
-		}
+		public Vector2 normalized { get { return this.magnitude > 1E-05f ? this / this.magnitude : zero; } }
 
 		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
-		public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); }
-		public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); }
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * Mathf.Clamp01(t); }
 
 		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
 		{
@@ -99,62 +78,19 @@ namespace UnityEngine
 			this.z = z;
 		}
 
-		public Vector3(float x, float y)
+		public Vector3(float x, float y) : this(x, y, 0f)
 		{
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
 		}
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-
-		public float this[int index]
-		{
-			get { return index == 0 ? this.x : index == 1 ? this.y : index == 2 ? this.z : throw new IndexOutOfRangeException(); }
-			set
-			{
-				if (index == 0)
-					this.x = value;
-				else if (index == 1)
-					this.y = value;
-				else if (index == 2)
-					this.z = value;
-				else
-					throw new IndexOutOfRangeException();
-			}
-		}
 
 		public float sqrMagnitude { get { return this.x * this.x + this.y * this.y + this.z * this.z; } }
 		public float magnitude { get { return Mathf.Sqrt(this.sqrMagnitude); } }
-
-		public Vector3 normalized
-		{
-			get
-			{
-				float m = this.magnitude;
-				return m > 1E-05f ? this / m : zero;
-			}
-		}
-
-		public void Normalize()
-		{
-			this = this.normalized;
-		}
+		public Vector3 normalized { get { return this.magnitude > 1E-05f ? this / this.magnitude : zero; } }
 
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
-		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * Mathf.Clamp01(t); }
 
 		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
 		{
@@ -179,7 +115,7 @@ namespace UnityEngine
 	}
 
 	[Serializable]
-	public struct Quaternion : IEquatable<Quaternion>
+	public struct Quaternion
 	{
 		public float x;
 		public float y;
@@ -195,58 +131,5 @@ namespace UnityEngine
 		}
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-		/// <summary>Rotation by z, then x, then y degrees, as in Unity.</summary>
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			Quaternion qx = AxisAngle(new Vector3(1f, 0f, 0f), x);
-			Quaternion qy = AxisAngle(new Vector3(0f, 1f, 0f), y);
-			Quaternion qz = AxisAngle(new Vector3(0f, 0f, 1f), z);
-			return qy * qx * qz;
-		}
-
-		public static Quaternion Euler(Vector3 euler)
-		{
-			return Euler(euler.x, euler.y, euler.z);
-		}
-
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
-		{
-			return AxisAngle(axis.normalized, angle);
-		}
-
-		static Quaternion AxisAngle(Vector3 axis, float degrees)
-		{
-			float h = degrees * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
-			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
-		}
-
-		public static Quaternion Inverse(Quaternion q)
-		{
-			return new Quaternion(-q.x, -q.y, -q.z, q.w);
-		}
-
-		public static Quaternion operator *(Quaternion a, Quaternion b)
-		{
-			return new Quaternion(
-				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
-		public static Vector3 operator *(Quaternion q, Vector3 v)
-		{
-			Quaternion r = q * new Quaternion(v.x, v.y, v.z, 0f) * Inverse(q);
-			return new Vector3(r.x, r.y, r.z);
-		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-		public bool Equals(Quaternion other) { return this.x.Equals(other.x) && this.y.Equals(other.y) && this.z.Equals(other.z) && this.w.Equals(other.w); }
-		public override bool Equals(object other) { return other is Quaternion q && this.Equals(q); }
-		public override int GetHashCode() { return HashCode.Combine(this.x, this.y, this.z, this.w); }
-		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", this.x, this.y, this.z, this.w); }
 	}
 }
