@@ -172,11 +172,9 @@ public class AdsMgr {
 		if (dict1.Count != dict2.Count)
 			return false;
 		
-		// Keys are taken from dict1 only; with equal counts, a key missing from dict2 means a
-		// differing key set. Non-dictionary values compare by ToString, so 1 and "1" count as equal.
+		// Keys are taken from dict1 only; with equal counts, a differing key set shows up as a
+		// lookup in dict2. Non-dictionary values compare by ToString, so 1 and "1" count as equal.
 		foreach (object key in dict1.Keys) {
-			if (!dict2.Contains(key))
-				return false;
 			object val1 = dict1 [key];
 			object val2 = dict2 [key];
 			

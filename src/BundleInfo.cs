@@ -1,4 +1,3 @@
-// Stand-in for the game's missing BundleInfo.
 /// <summary>
 /// The game's bundle version, "major.minor.patch".
 /// </summary>

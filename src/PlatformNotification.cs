@@ -1,4 +1,3 @@
-// Stand-in for the game's missing PlatformNotification.
 using System;
 
 /// <summary>

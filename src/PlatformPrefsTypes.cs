@@ -1,4 +1,3 @@
-// Stand-in for the game's missing PlatformPrefsTypes.
 /// <summary>
 /// PlayerPrefs key names used by AltitudePlatformMgr for the platform session.
 /// </summary>

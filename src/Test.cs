@@ -10,6 +10,7 @@ public class Test : MonoBehaviour
 
 
     public Image image;
+    public string url = "http://images.example/uploads/sample.jpg";
 
     private Texture2D texture;
 
@@ -23,7 +24,7 @@ public class Test : MonoBehaviour
 
     IEnumerator LoadImage()
     {
-        WWW www = new WWW("http://images.example/uploads/sample.jpg");
+        WWW www = new WWW(url);
         while (!www.isDone)
         {
             Debug.Log(www.progress);

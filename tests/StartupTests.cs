@@ -1,3 +1,8 @@
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using M3;
+using PRITANEX;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -6,13 +11,28 @@ namespace Tests
 {
 	public class StartupTests : Host
 	{
-		/// <summary>Loads the Splash scene and plays the splash, as the scene's animation event does.</summary>
-		protected static void Splash()
+		/// <summary>Loads the Splash scene (on a phone, where Facebook is real) and plays the splash, as the scene's animation event does.</summary>
+		internal static void Splash()
 		{
+			Application.platform = RuntimePlatform.Android;
 			Scenes.Register();
 			Application.LoadLevel("Splash");
 			Engine.Frame();
 			GameObject.Find("UISplash").SendMessage("OnSplashAnimDone");
+		}
+
+		/// <summary>A loopback address nothing listens on.</summary>
+		internal static string ClosedUrl()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			probe.Stop();
+			return "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+		}
+
+		int Sent(string path)
+		{
+			return Server.Requests.Count(r => r.Path == path);
 		}
 
 		[Fact]
@@ -21,6 +41,47 @@ namespace Tests
 			Splash();
 			Until(() => Showing("UIRegisterGate"));
 			Assert.Equal("Menu", Application.loadedLevelName);
+			Assert.Equal(new[] { "/oauth2/access_token/", "/check_version/", "/settings/default/", "/ads/ad1.jpg", "/ads/ad2.jpg" }, Server.Requests.Select(r => r.Path));
+			Assert.True(FB.IsInitialized);
+			Assert.NotNull(GameObject.Find("[CheatListener]"));
+		}
+
+		[Fact]
+		public void NoServerShowsNoNetAndRetryGoesOnOnceItAnswers()
+		{
+			AltitudePlatformConfig.Instance.ActiveDetails.altitudeURL = ClosedUrl();
+			Splash();
+			Until(() => Showing("UINoNet"));
+			UINoNet noNet = Get<UINoNet>("UINoNet");
+			noNet.OnRetryClick();
+			Until(() => !Showing("UILoading"));
+			Assert.True(Showing("UINoNet"));
+			AltitudePlatformMgr.Instance.altitudeURL = Server.BaseUrl;
+			noNet.OnRetryClick();
+			Until(() => Showing("UIRegisterGate"));
+		}
+
+		[Fact]
+		public void OutdatedVersionOpensTheStoreAndQuits()
+		{
+			Server.SetMinimumVersion("999.0");
+			Splash();
+			Until(() => Engine.QuitRequested);
+			Assert.Equal(new[] { "market://details?id=game" }, Engine.OpenedUrls);
+			Assert.Equal(0, Sent("/settings/default/"));
+		}
+
+		[Fact]
+		public void SecondSplashSkipsStraightToTheFlow()
+		{
+			Splash();
+			Until(() => Showing("UIRegisterGate"));
+			GameFlow.ConnectionLost();
+			Until(() => Application.loadedLevelName == "Splash");
+			Assert.False(Showing("UISplash"));
+			Assert.True(Showing("UILoading"));
+			Until(() => Showing("UIRegisterGate"));
+			Assert.Equal(2, Sent("/check_version/"));
 		}
 	}
 }

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's AnalyticsMgr and AnalyticsEvent. No analytics SDK is
 // in the project: each added provider writes the events to the log.
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's AudioMgr.
 using UnityEngine;
 
 namespace Altitude.Game

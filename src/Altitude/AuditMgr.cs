@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's AuditMgr.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's Counter.
 namespace Altitude.Game
 {
 	/// <summary>

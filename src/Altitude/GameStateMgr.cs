@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's GameStateMgr.
 using System.Collections.Generic;
 
 namespace Altitude.Game

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's InfoClip.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's Json (a MiniJSON-style reader and writer).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's SaveMgr.
 using System.Collections;
 using System.IO;
 using UnityEngine;

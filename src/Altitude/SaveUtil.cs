@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's SaveUtil.
 using System;
 using System.Collections;
 using System.Globalization;

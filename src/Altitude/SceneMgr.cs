@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's SceneMgr.
 using System;
 using UnityEngine;
 

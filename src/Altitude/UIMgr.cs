@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's UIMgr.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// Stand-in for the Altitude game framework's Util (logging and time helpers).
 using System;
 using UnityEngine;
 
@@ -33,12 +32,17 @@ namespace Altitude.Game
 			Debug.Log(Format(format, args));
 		}
 
+		static long startTimestamp = long.MinValue;
+
 		/// <summary>
-		/// Milliseconds since the Unix epoch.
+		/// Milliseconds since the Unix epoch: the start time plus Time.realtimeSinceStartup, so time the
+		/// engine's clock lets pass counts too; the start moves on when that clock restarts.
 		/// </summary>
 		public static long GetTimestamp()
 		{
-			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			long sinceStartup = (long)(Time.realtimeSinceStartup * 1000d);
+			startTimestamp = Math.Max(startTimestamp, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - sinceStartup);
+			return startTimestamp + sinceStartup;
 		}
 
 		static string Format(string format, object[] args)

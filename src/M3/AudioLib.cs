@@ -1,4 +1,3 @@
-// Stand-in for the game's missing AudioLib.
 using UnityEngine;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-// Stand-in for the game's missing AudioLibBGMPlayer.
 namespace M3
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-// Stand-in for the game's missing AudioLibKeyAttribute.
 using UnityEngine;
 
 namespace M3

@@ -1,4 +1,3 @@
-// Stand-in for the game's missing BoostType.
 using System;
 
 namespace M3

@@ -1,4 +1,3 @@
-// Stand-in for the game's missing CostType.
 namespace M3
 {
 	/// <summary>

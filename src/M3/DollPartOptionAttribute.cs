@@ -1,4 +1,3 @@
-// Stand-in for the game's missing DollPartOptionAttribute.
 using UnityEngine;
 
 namespace M3

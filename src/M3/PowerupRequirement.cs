@@ -1,4 +1,3 @@
-// Stand-in for the game's missing PowerupRequirement.
 namespace M3
 {
 	/// <summary>

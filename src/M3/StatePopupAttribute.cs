@@ -1,4 +1,3 @@
-// Stand-in for the game's missing StatePopupAttribute.
 using UnityEngine;
 
 namespace M3

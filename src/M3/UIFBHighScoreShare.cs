@@ -22,9 +22,7 @@ public class UIFBHighScoreShare : UIM3
             return;
         }
 
-        // The share button posts with the scorePost settings even though this screen formats its
-        // text from highScorePost in OnEnable.
-        FacebookConfig.FeedPost post = config.scorePost;
+        FacebookConfig.FeedPost post = config.highScorePost;
         if ( post == null )
         {
             return;

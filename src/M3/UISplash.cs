@@ -154,7 +154,9 @@ namespace M3
                 }
             };
 
-            StartCoroutine(AdsMgr.Init(ads, initFacebookSocial));
+            // Run on the persistent Game: a later splash has hidden itself, and an inactive object
+            // cannot run a coroutine.
+            Game.Instance().StartCoroutine(AdsMgr.Init(ads, initFacebookSocial));
         }
 
         private void AttemptSynchronization()

@@ -263,9 +263,17 @@ namespace UnityEngine
 			old.destroyed = true;
 		}
 
+		/// <summary>While a scene builder runs: the behaviours to wake once the whole scene exists, as Unity does.</summary>
+		static List<MonoBehaviour> sleeping;
+
 		/// <summary>Awake on first activation, then OnEnable when enabled; the object is active.</summary>
 		static void Wake(MonoBehaviour mb)
 		{
+			if (sleeping != null)
+			{
+				sleeping.Add(mb);
+				return;
+			}
 			if (!mb.awoken)
 			{
 				mb.awoken = true;
@@ -567,6 +575,7 @@ namespace UnityEngine
 			Application.SetLoaded(index, name ?? "");
 			if (index >= 0 && index < scenes.Count)
 			{
+				sleeping = new List<MonoBehaviour>();
 				try
 				{
 					scenes[index].build?.Invoke();
@@ -574,6 +583,13 @@ namespace UnityEngine
 				catch (Exception e)
 				{
 					Report(e);
+				}
+				List<MonoBehaviour> built = sleeping;
+				sleeping = null;
+				foreach (MonoBehaviour mb in built)
+				{
+					if (!mb.destroyed && mb.gameObject.activeInHierarchy)
+						Wake(mb);
 				}
 			}
 			else
