@@ -49,17 +49,9 @@ namespace Tests
 		UIMenu Subscriber(string save = null)
 		{
 			Open();
-			bool verified = false;
-			AltitudePlatformMgr platform = AltitudePlatformMgr.Instance;
-			platform.ApiCreateUser(Min, ok => platform.ApiVerifyUser(Min, Server.GetVerificationCode(Min), r => verified = r == AltitudePlatformMgr.VerifyResponse.Valid));
-			// The platform manager polls every 3 s for the access token: let that time pass once the token is in.
-			Until(() => PlayerPrefs.GetInt(PlatformPrefsTypes.AccessTokenState) == (int)AltitudePlatformMgr.AccessTokenState.AccessTokenValid);
-			Engine.Skip(6);
-			Until(() => verified);
+			Player player = Register(Min);
 			Server.SetSubscription(Min, PlatformServer.SubscriptionState.Subscribed);
 			Server.SetGameData(Min, save);
-			Player player = Player.GetInstance();
-			player.SetMIN(Min);
 			player.SetIsValidated(true);
 			player.SetHasSeenTutorial(true);
 			player.SetHasSeenInboxTutorial(true);
@@ -223,24 +215,15 @@ namespace Tests
 			Assert.True(Engine.QuitRequested);
 		}
 
-		/// <summary>Opens the settings window, its toggles wired to its handlers as the scene wires them.</summary>
-		static UISettings Settings()
-		{
-			Open();
-			UISettings settings = Get<UISettings>("UISettings");
-			settings.musicToggle.onValueChanged.AddListener(settings.OnMusicToggle);
-			settings.sfxToggle.onValueChanged.AddListener(settings.OnSFXToggle);
-			Game.GetUIMgr().Show("UISettings");
-			return settings;
-		}
-
 		[Fact]
 		public void SettingsMuteThroughAudioAndShowTheKeptStateAfterARestart()
 		{
+			Open();
 			UISettings settings = Settings();
 			Assert.True(settings.musicToggle.isOn && settings.sfxToggle.isOn);
 			settings.musicToggle.isOn = false;
-			Engine.Reset(false);
+			Restart();
+			Open();
 			settings = Settings();
 			Assert.False(settings.musicToggle.isOn);
 			Assert.True(settings.sfxToggle.isOn);

@@ -42,15 +42,12 @@ namespace Tests
 			Me.SetHasSeenTutorial(true);
 			if (state != null)
 			{
-				AltitudePlatformMgr platform = AltitudePlatformMgr.Instance;
-				bool loaded = false;
-				platform.ApiCreateUser(Min, ok => platform.ApiVerifyUser(Min, Server.GetVerificationCode(Min), r => Me.Load(l => loaded = l == Player.LoadResponse.Success)));
+				Register(Min);
 				Server.SetSubscription(Min, state.Value);
 				Server.SetGameData(Min, save);
-				// The token polls wait 3 s.
-				Until(() => PlayerPrefs.GetInt(PlatformPrefsTypes.AccessTokenState) == (int)AltitudePlatformMgr.AccessTokenState.AccessTokenValid);
-				Engine.Skip(6);
-				Until(() => loaded);
+				bool loaded = false;
+				Me.Load(l => loaded = l == Player.LoadResponse.Success);
+				Wait(() => loaded);
 			}
 			Match3Scene.Enter(boosts);
 		}
@@ -248,6 +245,7 @@ namespace Tests
 		{
 			Open(state: state);
 			Server.SetMysteryBoxReal(Min, real);
+			Me.SetEnergy(0);	// room for an energy reward
 			int purse = Purse();
 			Game.GetUIMgr().Show("UIMysteryBox");
 			Get<UIMysteryBox>("UIMysteryBox").OnMysteryBoxOpened();

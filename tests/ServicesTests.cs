@@ -19,9 +19,7 @@ namespace Tests
 		static void Start(params string[] menuWindows)
 		{
 			Scenes.Register(menuWindows);
-			Application.LoadLevel("Splash");
-			Engine.RunFrames(2);	// loaded, then started: the splash animation ends later
-			GameObject.Find("UISplash").SendMessage("OnSplashAnimDone");
+			PlaySplash();
 			Until(() => Showing("UIRegisterGate"));
 		}
 
@@ -36,20 +34,6 @@ namespace Tests
 			});
 			Application.LoadLevel("Services");
 			Engine.RunFrames(2);
-		}
-
-		/// <summary>A second start of the app: the process's statics are gone, PlayerPrefs and files stay.</summary>
-		void Restart()
-		{
-			Engine.Reset(false);
-			Player.Destroy();
-			SetStatic(typeof(UISplash), "splashShown", false);
-			SetStatic(typeof(AltitudePlatformMgr), "sessionId", null);
-			SetStatic(typeof(AdsMgr), "isReady", false);
-			SetStatic(typeof(AdsMgr), "current", -1);
-			SetStatic(typeof(AdsMgr), "filenames", null);
-			SetStatic(typeof(AdsMgr), "mapping", null);
-			AltitudePlatformConfig.Instance.ActiveDetails.altitudeURL = Server.BaseUrl;
 		}
 
 		[Fact]
@@ -102,16 +86,6 @@ namespace Tests
 		static List<AudioClip> Played()
 		{
 			return UnityEngine.Object.FindObjectsOfType<AudioSource>().SelectMany(s => s.played).ToList();
-		}
-
-		/// <summary>The settings window shown, its toggles wired to its handlers as the scene wires them.</summary>
-		static UISettings Settings()
-		{
-			UISettings settings = Get<UISettings>("UISettings");
-			settings.musicToggle.onValueChanged.AddListener(settings.OnMusicToggle);
-			settings.sfxToggle.onValueChanged.AddListener(settings.OnSFXToggle);
-			Game.GetUIMgr().Show("UISettings");
-			return settings;
 		}
 
 		[Fact]

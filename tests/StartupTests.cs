@@ -11,14 +11,10 @@ namespace Tests
 {
 	public class StartupTests : Host
 	{
-		/// <summary>Loads the Splash scene (on a phone, where Facebook is real) and plays the splash, as the scene's animation event does.</summary>
 		internal static void Splash()
 		{
-			Application.platform = RuntimePlatform.Android;
 			Scenes.Register();
-			Application.LoadLevel("Splash");
-			Engine.Frame();
-			GameObject.Find("UISplash").SendMessage("OnSplashAnimDone");
+			PlaySplash();
 		}
 
 		/// <summary>A loopback address nothing listens on.</summary>

@@ -75,23 +75,6 @@ namespace Tests
 			Engine.Frame();
 		}
 
-		/// <summary>Registers and verifies the player through the game's own platform calls, as the gates do.</summary>
-		void Register()
-		{
-			bool? created = null;
-			AltitudePlatformMgr.Instance.ApiCreateUser(Min, r => created = r);
-			Wait(() => created != null);
-			AltitudePlatformMgr.VerifyResponse? verified = null;
-			AltitudePlatformMgr.Instance.ApiVerifyUser(Min, Server.GetVerificationCode(Min), r => verified = r);
-			Wait(() => verified == AltitudePlatformMgr.VerifyResponse.Valid);
-			player.SetMIN(Min);
-		}
-
-		static void Wait(Func<bool> condition)
-		{
-			Until(() => { Engine.Skip(0.01f); return condition(); });
-		}
-
 		/// <summary>Switches to the item's category with its toggle and returns the item's view.</summary>
 		UIStoreItem Item(string id)
 		{
@@ -132,7 +115,7 @@ namespace Tests
 		public void BoughtTeeIsWornOnTheMenuDollAfterBackSyncs()
 		{
 			Open();
-			Register();
+			Register(Min);
 			Assert.Equal(new[] { "top_default", "top_tee", "top_blouse" }, Listed());
 			Assert.Equal("StoreBGM", Audio()[1].clip.name);
 			Item("top_tee").OnBuyClicked();
@@ -220,7 +203,7 @@ namespace Tests
 		public void BackWithPreviewsBuysThemOnConfirmAndSyncs()
 		{
 			Open();
-			Register();
+			Register(Min);
 			string[] ids = { "hair_bob", "dress_gown", "acc_necklace" };
 			foreach (string id in ids)
 				Item(id).OnSelectClick();
@@ -244,7 +227,7 @@ namespace Tests
 		public void ConfirmNeedsTheTotalsAndStopsAtTheFirstItemNotAfforded()
 		{
 			Open();
-			Register();
+			Register(Min);
 			player.SetEnergy(0);
 			foreach (string id in new[] { "hair_bob", "bottom_skirt", "acc_hat" })
 				Item(id).OnSelectClick();

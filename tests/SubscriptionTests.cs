@@ -25,9 +25,7 @@ namespace Tests
 				row.GetComponent<UIInboxMessage>().expiryTextFormat = "{0}d {1}h";
 				Get<UIInbox>("UIInbox").inboxMessagePrefab = row;
 			});
-			Application.LoadLevel("Splash");
-			Engine.Frame();
-			GameObject.Find("UISplash").SendMessage("OnSplashAnimDone");
+			PlaySplash();
 			Until(() => Showing("UIRegisterGate"));
 		}
 
@@ -35,14 +33,7 @@ namespace Tests
 		protected Player Verified()
 		{
 			Menu();
-			bool created = false;
-			AltitudePlatformMgr.VerifyResponse? verified = null;
-			AltitudePlatformMgr.Instance.ApiCreateUser(Min, ok => created = ok);
-			Until(() => created);
-			AltitudePlatformMgr.Instance.ApiVerifyUser(Min, Server.GetVerificationCode(Min), r => verified = r);
-			Until(() => verified == AltitudePlatformMgr.VerifyResponse.Valid);
-			Player player = Player.GetInstance();
-			player.SetMIN(Min);
+			Player player = Register(Min);
 			player.SetHasSeenTutorial(true);
 			return player;
 		}

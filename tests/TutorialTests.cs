@@ -34,17 +34,6 @@ namespace Tests
 			Engine.Frame();
 		}
 
-		/// <summary>Registers and verifies the player through the game's own platform calls, as the gates do.</summary>
-		Player Register()
-		{
-			AltitudePlatformMgr platform = AltitudePlatformMgr.Instance;
-			bool verified = false;
-			platform.ApiCreateUser(Min, ok => platform.ApiVerifyUser(Min, Server.GetVerificationCode(Min), r => verified = r == AltitudePlatformMgr.VerifyResponse.Valid));
-			Wait(() => verified);
-			Player.GetInstance().SetMIN(Min);
-			return Player.GetInstance();
-		}
-
 		/// <summary>A player past the control tutorial and the gates who has not opened the inbox enters the menu state.</summary>
 		void Menu(bool windowParts)
 		{
@@ -59,7 +48,7 @@ namespace Tests
 				Group(tutorial, "Claim");
 			});
 			Match3Scene.Boot();
-			Player player = Register();
+			Player player = Register(Min);
 			player.SetHasSeenTutorial(true);
 			Server.AddNotification(Min, "announcement", "News");
 			bool mail = false;
@@ -70,11 +59,6 @@ namespace Tests
 			Game.GetGameStateMgr().SetNextState("Menu");
 			Until(() => Showing("UITutorialInbox"));
 			Assert.True(Showing("UIMenu"));
-		}
-
-		static void Wait(Func<bool> condition)
-		{
-			Until(() => { Engine.Skip(0.5f); return condition(); });
 		}
 
 		static bool Active(string path)
@@ -139,7 +123,7 @@ namespace Tests
 		public void ControlTutorialRunsFromTheFixedBoardToTheSubscriptionCheck()
 		{
 			UIMenu menu = Control();
-			Player player = Register();
+			Player player = Register(Min);
 			GemGrid grid = ToSwipe(menu);
 			SlicedOverlay overlay = Object.FindObjectOfType<SlicedOverlay>();
 			Assert.Equal(new Vector2(10, 20), overlay.sliceCenter.offsetMin);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -29,6 +30,13 @@ namespace HTTP
 		public Exception exception;
 		private readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 		private volatile bool done;
+		private static int pending;
+
+		/// <summary>For a host: how many requests are sent and not yet done.</summary>
+		public static int Pending
+		{
+			get { return Volatile.Read(ref pending); }
+		}
 
 		public bool isDone
 		{
@@ -71,6 +79,7 @@ namespace HTTP
 			this.done = false;
 			this.response = null;
 			this.exception = null;
+			Interlocked.Increment(ref pending);
 			Task.Run(async () =>
 			{
 				try
@@ -98,6 +107,7 @@ namespace HTTP
 					this.response = null;
 				}
 				this.done = true;
+				Interlocked.Decrement(ref pending);
 				if (callback != null)
 					Engine.Post(() => callback(this));
 			});
