@@ -18,9 +18,7 @@ namespace Tests
 			Engine.RegisterScene("Splash", Scenes.BuildSplash);
 			Engine.RegisterScene("Menu", () =>
 			{
-				Scenes.Windows(Scenes.MenuWindows.Where(w => w != "UISubscribeGateInApp").Concat(new[] { "UIInbox", "UITutorialInbox", "UIRedeemSuccess" }).ToArray());
-				// The in-app gate is the subscribe gate's class with its own layout.
-				Scenes.Build("UISubscribeGateInApp", typeof(UISubscribeGate), false);
+				Scenes.Windows(Scenes.MenuWindows.Concat(new[] { "UIInbox", "UITutorialInbox", "UIRedeemSuccess" }).ToArray());
 				GameObject row = Scenes.Build("UIInboxMessage", typeof(UIInboxMessage), false);
 				row.GetComponent<UIInboxMessage>().expiryTextFormat = "{0}d {1}h";
 				Get<UIInbox>("UIInbox").inboxMessagePrefab = row;

@@ -13,6 +13,7 @@ namespace Start
 			using (PlatformServer.Server server = new PlatformServer.Server())
 			{
 				Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "match3-start-" + Guid.NewGuid().ToString("N"));
+				Application.platform = RuntimePlatform.Android;	// the game ships for phones, where Facebook runs
 				Scenes.Register();
 				Application.LoadLevel("Splash");
 				Engine.Frame();

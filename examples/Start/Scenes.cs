@@ -45,7 +45,9 @@ namespace Start
 		/// </summary>
 		public static GameObject Window(string name, bool active = false)
 		{
-			Type type = typeof(UIM3).Assembly.GetType("M3." + name) ?? typeof(UIM3).Assembly.GetType(name) ?? typeof(UIM3);
+			// The in-app gate is the subscribe gate's class with its own layout.
+			string className = name == "UISubscribeGateInApp" ? "UISubscribeGate" : name;
+			Type type = typeof(UIM3).Assembly.GetType("M3." + className) ?? typeof(UIM3).Assembly.GetType(className) ?? typeof(UIM3);
 			return Build(name, type, active);
 		}
 
