@@ -173,7 +173,8 @@ public class AdsMgr {
 			return false;
 		
 		// Keys are taken from dict1 only; with equal counts, a differing key set shows up as a
-		// lookup in dict2. Non-dictionary values compare by ToString, so 1 and "1" count as equal.
+		// lookup in dict2. Non-dictionary values compare by ToString, so 1 and "1" count as equal;
+		// null equals only null.
 		foreach (object key in dict1.Keys) {
 			object val1 = dict1 [key];
 			object val2 = dict2 [key];
@@ -181,7 +182,7 @@ public class AdsMgr {
 			if (!(val1 is IDictionary)) {
 				if (val2 is IDictionary)
 					return false;
-				if (!val1.ToString().Equals(val2.ToString()) )
+				if (!string.Equals(val1?.ToString(), val2?.ToString()) )
 					return false;
 			} else {
 				if (!(val2 is IDictionary))

@@ -177,7 +177,8 @@ namespace Tests
 			Engine.Skip(61);
 			Engine.Frame();
 			Assert.Equal(4, player.GetEnergy());
-			Engine.Skip(300);
+			// Two periods are due, but energy stops at its maximum of 5: one point is gained and audited.
+			Engine.Skip(650);
 			Engine.RunFrames(2);
 			Assert.False(bar.timerText.enabled || bar.barImage.enabled);
 			Engine.Skip(300);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Altitude.Game;
 using M3;
@@ -98,31 +99,36 @@ namespace Tests
 			Assert.True(player.GetHasSeenInbox());
 		}
 
-		[Theory]
-		[InlineData("coins", true)]
-		[InlineData("gems", true)]
-		[InlineData("coins", false)]
-		public void ClaimAddsAndAuditsDeleteOnlyRemoves(string code, bool claim)
+		/// <summary>Taps claim or delete on the row that shows the message, as the player would, and waits until the row is gone.</summary>
+		static void Tap(string message, bool claim)
 		{
-			Player player = Verified();
-			Load(player);
-			int id = Server.AddNotification(Min, "currency_reward", "Gift", attachmentCode: code, attachmentQuantity: 25);
-			Func<int> balance = code == "coins" ? player.GetCoins : player.GetGems;
-			int before = balance();
-			UIInboxMessage row = Inbox(player);
+			UIInboxMessage row = Array.Find(Get<UIInbox>("UIInbox").messageContainer.GetComponentsInChildren<UIInboxMessage>(true), r => r.messageText.text == message);
 			if (claim)
 				row.OnClaimClick();
 			else
 				row.OnDeleteClick();
 			Until(() => row == null);
-			Assert.Equal(before + (claim ? 25 : 0), balance());
-			string audit = Game.GetAuditMgr().GetData();
-			if (claim)
-				Assert.Equal((code == "coins" ? "Coin" : "Gem", 25), ((string)JsonNode.Parse(audit)[0]["item"], (int)JsonNode.Parse(audit)[0]["amount"]));
-			else
-				Assert.Null(audit);
-			Assert.Equal(new[] { id }, Server.GetReadNotifications(Min));
-			Assert.Empty(player.GetNotifications());
+		}
+
+		[Fact]
+		public void EachTapClaimsOrDeletesItsOwnMessage()
+		{
+			Player player = Verified();
+			Load(player);
+			int coins = Server.AddNotification(Min, "currency_reward", "Coins", attachmentCode: "coins", attachmentQuantity: 40);
+			int gems = Server.AddNotification(Min, "currency_reward", "Gems", attachmentCode: "gems", attachmentQuantity: 3);
+			int news = Server.AddNotification(Min, "announcement", "News");
+			Server.AddNotification(Min, "announcement", "Stays");
+			int coinsBefore = player.GetCoins(), gemsBefore = player.GetGems();
+			Inbox(player);
+			Tap("Coins", true);
+			Tap("News", false);
+			Tap("Gems", true);
+			Assert.Equal((coinsBefore + 40, gemsBefore + 3), (player.GetCoins(), player.GetGems()));
+			JsonArray audit = (JsonArray)JsonNode.Parse(Game.GetAuditMgr().GetData());
+			Assert.Equal(new[] { "Coin 40", "Gem 3" }, audit.Select(e => (string)e["item"] + " " + (int)e["amount"]));
+			Assert.Equal(new[] { coins, gems, news }, Server.GetReadNotifications(Min));
+			Assert.Equal("Stays", Assert.Single(player.GetNotifications()).message);
 		}
 
 		[Fact]

@@ -66,10 +66,14 @@ namespace Tests
 		[InlineData("", "")]
 		public void ASecondStartDownloadsOnlyNewImagesAndRemovesUnmappedOnes(string images, string downloads)
 		{
+			// ad2 has no link.
+			Func<string[], PlatformServer.Ad[]> ads = served => served.Select((image, i) => new PlatformServer.Ad("loading" + (i + 1), image,
+				image == "ad2.jpg" ? null : "https://example.com/" + Path.GetFileNameWithoutExtension(image))).ToArray();
+			Server.SetAds(ads(new[] { "ad1.jpg", "ad2.jpg" }));
 			Start();
 			Restart();
 			string[] served = images.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			Server.SetAds(served.Select((image, i) => new PlatformServer.Ad("loading" + (i + 1), image, "https://example.com/" + Path.GetFileNameWithoutExtension(image))).ToArray());
+			Server.SetAds(ads(served));
 			int before = Server.Requests.Count;
 			Start();
 			Assert.Equal(downloads, string.Join(" ", Server.Requests.Skip(before).Where(r => r.Path.StartsWith("/ads/")).Select(r => Path.GetFileName(r.Path))));
@@ -78,42 +82,35 @@ namespace Tests
 			Assert.Equal(served.Length > 0, Get<UILoading>("UILoading").adSpace.color.a > 0);
 		}
 
-		static AudioClip Clip(string key)
+		/// <summary>The names of the clips the AudioSources played.</summary>
+		static IEnumerable<string> Played()
 		{
-			return AudioLib.GetInfoClip(key).clip = new AudioClip();
-		}
-
-		static List<AudioClip> Played()
-		{
-			return UnityEngine.Object.FindObjectsOfType<AudioSource>().SelectMany(s => s.played).ToList();
+			return UnityEngine.Object.FindObjectsOfType<AudioSource>().SelectMany(s => s.played).Select(c => c.name).OrderBy(n => n);
 		}
 
 		[Fact]
 		public void SoundAndMusicPlayThroughTheAudioLibUnlessMutedAcrossStarts()
 		{
 			Load("UISettings");
-			AudioClip music = Clip("MenuBGM"), alert = Clip("TimeAlert30");
 			UISettings settings = Settings();
-			AudioLibBGMPlayer.Play("MenuBGM");
+			AudioLibBGMPlayer.Play("StoreBGM");
 			AudioLibPlayer.Play("TimeAlert30");
-			Assert.Equal(new[] { alert, music }, Played().OrderBy(c => c == music));
+			Assert.Equal(new[] { "StoreBGM", "TimeAlert30" }, Played());
 			settings.musicToggle.isOn = false;
 			settings.sfxToggle.isOn = false;
 			Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
 			AudioLibPlayer.Play("TimeAlert30");
-			Assert.Equal(2, Played().Count);
+			Assert.Equal(2, Played().Count());
 
 			Restart();
 			Load("UISettings");
-			AudioClip store = Clip("StoreBGM");
-			alert = Clip("TimeAlert30");
 			settings = Settings();
 			Assert.False(settings.musicToggle.isOn || settings.sfxToggle.isOn);
-			AudioLibBGMPlayer.Play("StoreBGM");
-			AudioLibPlayer.Play("TimeAlert30");
+			AudioLibBGMPlayer.Play("MenuBGM");
+			AudioLibPlayer.Play("TimeAlert10");
 			Assert.Empty(Played());
 			settings.musicToggle.isOn = true;
-			Assert.Equal(new[] { store }, Played());
+			Assert.Equal(new[] { "MenuBGM" }, Played());
 		}
 
 		[Fact]

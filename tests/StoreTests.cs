@@ -39,8 +39,6 @@ namespace Tests
 		{
 			foreach (DollPartOption o in DollConfig.GetInstance().options)
 				o.sprite = new Sprite { name = o.id.Substring(4) };
-			foreach (string key in new[] { "StoreBGM", "MenuBGM" })
-				AudioLib.GetInfoClip(key).clip = new AudioClip { name = key };
 			Engine.RegisterScene("Splash", () => { });
 			Engine.RegisterScene("Menu", () =>
 			{
@@ -197,6 +195,12 @@ namespace Tests
 			Assert.Equal(new[] { "hair_default", null, null, "dress_summer", null }, Worn());
 			Assert.Equal(Worn(), Shows(store.dollCustomizer));
 			Assert.True(Item("acc_necklace").ownedObject.activeSelf);
+			// A removed dress leaves the non-removable top and bottom showing their defaults on the menu's doll.
+			Item("dress_summer").OnRemoveClicked();
+			Register(Min);
+			store.OnBackClick();
+			Wait(() => !Showing("UIStore"));
+			Assert.Equal(new[] { "hair_default", "top_default", "bottom_default", null, null }, Shows(menuDoll));
 		}
 
 		[Fact]
@@ -214,7 +218,8 @@ namespace Tests
 			Wait(() => !Showing("UIStore"));
 			Assert.False(Showing("UIStoreConfirmExit"));
 			Assert.True(Showing("UIMenu"));
-			Assert.All(ids, id => Assert.True(player.IsStoreItemEquipped(id)));
+			Assert.Equal(new[] { "hair_bob", null, null, "dress_gown", "acc_necklace" }, Worn());
+			Assert.Equal(Worn(), Shows(menuDoll));
 			Assert.Equal((80, 2, 4), (player.GetCoins(), player.GetGems(), player.GetEnergy()));
 			Assert.Contains("ConfirmSFX", Audio()[0].played.Select(c => c.name));
 			List<Dictionary<string, object>> audits = Audits(Server.GetAuditLogs(Min).Single());

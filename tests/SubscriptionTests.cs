@@ -56,16 +56,20 @@ namespace Tests
 			Assert.DoesNotContain(Server.Requests, r => r.Path.Contains("is_subbed"));
 		}
 
-		[Fact]
-		public void TrialGateLoadsDataAndNotificationsThenMenu()
+		[Theory]
+		[InlineData(SubscriptionState.TrialStart, "UITrialGate")]
+		[InlineData(SubscriptionState.TrialOngoing, "UITrialOnGoing")]
+		public void TrialGateLoadsDataAndNotificationsThenMenu(SubscriptionState state, string window)
 		{
 			Player player = Verified();
-			Server.SetSubscription(Min, SubscriptionState.TrialStart);
+			Server.SetSubscription(Min, state);
+			Server.SetGameData(Min, "{\"coins\":222,\"lastSaveTime\":\"" + (Altitude.Game.Util.GetTimestamp() + 60000) + "\"}");
 			GameFlow.TutorialCheck();
-			Until(() => Showing("UITrialGate"));
-			Get<UITrialGate>("UITrialGate").OnOkClick();
+			Until(() => Showing(window));
+			Get<UITrialGate>(window).OnOkClick();
 			Until(() => Showing("UIMenu"));
 			Assert.True(player.GetIsLoaded() && player.gatesChecked);
+			Assert.Equal(222, player.GetCoins());
 			Assert.Contains(Server.Requests, r => r.Path.EndsWith("/notifs/"));
 		}
 

@@ -1,6 +1,7 @@
 // J18: the tutorials of TutorialConfig, run by TutorialMgr on the objects the scenes would hold.
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using M3;
 using PRITANEX;
 using Start;
@@ -141,11 +142,21 @@ namespace Tests
 			Until(() => grid.timeUp.gameObject.activeSelf);
 			grid.timeUp.gameObject.SendMessage("OnAnimationComplete");
 			Until(() => Showing("UIMysteryBox"));
+			// The box opens, waits and pays the tutorial reward while the round end waits; a tap then goes on.
+			int coins = player.GetCoins();
+			Get<UIMysteryBox>("UIMysteryBox").OnMysteryBoxOpened();
+			Wait(() => Showing("UIMysteryBoxResult"));
+			Assert.Equal(coins + 50, player.GetCoins());
+			JsonNode audit = JsonNode.Parse(Game.GetAuditMgr().GetData()).AsArray().Last();
+			Assert.Equal(("Coin", "MysteryBoxReward", 50), ((string)audit["item"], (string)audit["event"], (int)audit["amount"]));
+			Engine.Skip(8);
+			Engine.Frame();
+			Tap();
 			Wait(() => Active("UITutorialControl/Buy"));
 			Assert.True(Showing("UIStore"));
 			UIStore store = Get<UIStore>("UIStore");
 			// Only the item the step names can be bought.
-			int coins = player.GetCoins();
+			coins = player.GetCoins();
 			Item(store, "acc_hat").OnBuyClicked();
 			Assert.Equal(coins, player.GetCoins());
 			Item(store, "top_tee").OnBuyClicked();

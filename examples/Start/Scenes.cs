@@ -45,8 +45,10 @@ namespace Start
 		/// </summary>
 		public static GameObject Window(string name, bool active = false)
 		{
-			// The in-app gate is the subscribe gate's class with its own layout.
-			string className = name == "UISubscribeGateInApp" ? "UISubscribeGate" : name;
+			// The in-app gate is the subscribe gate's class with its own layout; the windows for an ongoing trial,
+			// free access and a promo are the trial gate's (their OK loads the player's data and opens the menu).
+			string className = name == "UISubscribeGateInApp" ? "UISubscribeGate"
+				: name == "UITrialOnGoing" || name == "UIFreeAccess" || name == "UIPromoOnGoing" ? "UITrialGate" : name;
 			Type type = typeof(UIM3).Assembly.GetType("M3." + className) ?? typeof(UIM3).Assembly.GetType(className) ?? typeof(UIM3);
 			return Build(name, type, active);
 		}

@@ -1,4 +1,3 @@
-// in the project: each added provider writes the events to the log.
 using System.Collections.Generic;
 
 namespace Altitude.Game

@@ -54,13 +54,6 @@ namespace Altitude.Game
 			}
 		}
 
-		public void StopBGM()
-		{
-			Sources();
-			bgmSource.Stop();
-			bgmSource.clip = null;
-		}
-
 		public bool IsBGMusicEnabled()
 		{
 			return PlayerPrefs.GetInt(PrefsTypes.BGMusicMute, 0) == 0;

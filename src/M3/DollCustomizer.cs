@@ -16,7 +16,8 @@ public class DollCustomizer : MonoBehaviour
     private Dictionary<int, string> previewedItems = new Dictionary<int, string>();
 
     /// <summary>
-    /// Previews exactly what the player wears.
+    /// Previews what the player wears; a non-removable part left bare, with nothing over it, gets
+    /// its default item.
     /// </summary>
     public void UpdatePreviewedItems()
     {
@@ -25,6 +26,7 @@ public class DollCustomizer : MonoBehaviour
         {
             previewedItems[part.enumID] = player.GetEquippedStoreItem(part.enumID);
         }
+        CoverBareParts();
     }
 
     /// <summary>
@@ -64,9 +66,7 @@ public class DollCustomizer : MonoBehaviour
     }
 
     /// <summary>
-    /// Previews the item (null: nothing) on the part and takes the parts it overrides off. A
-    /// non-removable part left bare, with nothing over it, gets back what the player wears there,
-    /// else its default item.
+    /// Previews the item (null: nothing) on the part and takes the parts it overrides off.
     /// </summary>
     public void SetPreviewedItem(int partId, string itemId)
     {
@@ -79,7 +79,16 @@ public class DollCustomizer : MonoBehaviour
                 previewedItems[overriddenId] = null;
             }
         }
+        CoverBareParts();
+    }
 
+    /// <summary>
+    /// A non-removable part left bare, with nothing over it, gets back what the player wears
+    /// there, else its default item.
+    /// </summary>
+    private void CoverBareParts()
+    {
+        DollConfig dollConfig = DollConfig.GetInstance();
         foreach (DollPart part in dollConfig.parts)
         {
             if (part.isRemovable || GetPreviewedItem(part.enumID) != null)

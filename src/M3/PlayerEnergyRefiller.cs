@@ -44,11 +44,11 @@ namespace M3
                     // Credits every full period elapsed, e.g. 650000 ms at 300000 ms per point
                     // gives 2. SetEnergy restarts the timer at now, so the spare 50000 ms is lost.
                     int recharge = Mathf.FloorToInt((currentTime - startTime) / timeToRefill);
-                    player.SetEnergy(player.GetEnergy() + recharge);
+                    int energy = player.GetEnergy();
+                    player.SetEnergy(energy + recharge);
 
-                    // The audit logs the count computed, even if SetEnergy capped the gain at max.
                     Game.GetAuditMgr().Log(
-                        recharge,
+                        player.GetEnergy() - energy,
                         (int)player.GetEnergy(),
                         AuditItemCode.Energy,
                         AuditEventCode.EnergyRegen

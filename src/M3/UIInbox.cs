@@ -45,6 +45,7 @@ public class UIInbox : UIM3
 
         // Existing rows are reused in order and extra rows are hidden, so the row count only
         // grows; e.g. 5 rows and 3 notices leave 3 rows shown and 2 hidden.
+        inboxMessageObjects.RemoveAll(row => row == null);
         int currentObjectCount = inboxMessageObjects.Count;
         int received = notifications.Count;
         for (int i = 0; i < currentObjectCount || i < received; ++i)
@@ -65,7 +66,8 @@ public class UIInbox : UIM3
             {
                 if (null == o)
                 {
-                    // New rows are added at the end, so row i always lines up with notification i.
+                    // Destroyed rows were dropped and new rows are added at the end, so row i lines up
+                    // with notification i.
                     o = Instantiate(inboxMessagePrefab) as GameObject;
                     o.transform.SetParent(messageContainer, false);
                     inboxMessageObjects.Add(o);

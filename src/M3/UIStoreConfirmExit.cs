@@ -142,9 +142,11 @@ namespace M3
                     player.GiveStoreItem(storeItem.id);
 
                     DollPartOption dollPartOption = DollConfig.GetInstance().GetPartOption(storeItem.dollPartOptionID);
-                    // Equips straight through the player, without the override and default
-                    // handling that UIStore.Wear does.
                     player.EquipStoreItem(storeItem.id, dollPartOption.dollPartID);
+                    foreach (int overriddenDollPartID in DollConfig.GetInstance().GetPartOverrides(dollPartOption.dollPartID))
+                    {
+                        player.UnequipStoreItem(overriddenDollPartID);
+                    }
 
                     switch (storeItem.costType)
                     {

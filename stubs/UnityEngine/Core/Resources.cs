@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine API: Resources. ScriptableObjects are read from Resources/<path>.json beside the
-// build; there are no prefabs, sprites or clips, so those load as null.
+// build; there are no prefabs, sprites or sound files, so those load as null, but for an AudioClip that a config
+// names ({"name": "..."}), which gives a blank placeholder clip of that name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -97,7 +98,8 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Fills the fields that Unity serializes (public, or [SerializeField]; not static, readonly or [NonSerialized])
-	/// from a JSON object keyed by field name. Engine object references stay null; missing keys keep initializers.
+	/// from a JSON object keyed by field name. Engine object references stay null, but for a named AudioClip's
+	/// placeholder; missing keys keep initializers.
 	/// </summary>
 	internal static class SerializedJson
 	{
@@ -126,6 +128,8 @@ namespace UnityEngine
 
 		static object Convert(JsonElement json, Type type, object current)
 		{
+			if (type == typeof(AudioClip) && json.ValueKind == JsonValueKind.Object && json.TryGetProperty("name", out JsonElement clipName))
+				return new AudioClip { name = clipName.GetString() };
 			if (typeof(Object).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type))
 				return null;
 			if (json.ValueKind == JsonValueKind.Null)
