@@ -65,9 +65,9 @@ public class AdsMgr {
 		
 		if (files.Length > 0) {
 			AdsMgr.mapping = (Dictionary<string, object>) Altitude.Game.Json.Deserialize(File.ReadAllText(files[0].FullName));
-			// When ads.json exists and the passed mapping matches the stored one, no download or
-			// cleanup runs; the callback still fires and isReady is set.
-			if ( MappingsAreEqual(mapping, AdsMgr.mapping ) ) {
+			// When ads.json exists, the passed mapping matches the stored one and every image is on
+			// disk, no download or cleanup runs; the callback still fires and isReady is set.
+			if ( MappingsAreEqual(mapping, AdsMgr.mapping ) && filenames.TrueForAll(f => File.Exists(GetFilePath(f))) ) {
 				isReady = true;
 				Debug.Log ("AdsMgr loaded properly... yay!");
 				callback();
@@ -240,8 +240,9 @@ public class AdsMgr {
 
 	static void ProcessImage (WWW req)
 	{
-		if (!req.isDone) {
+		if (!req.isDone || !string.IsNullOrEmpty(req.error)) {
 			Debug.LogWarning("Failed to process the image for "+req.url);
+			return;
 		}
 		byte[] jpg = req.texture.EncodeToJPG ();
 

@@ -232,8 +232,7 @@ public class AltitudePlatformMgr : MonoBehaviour
             return false;
         }
 
-        // A reply without access_token leaves the stored state untouched, so a request made while
-        // retrieving stays in the being-retrieved state.
+        // A reply without access_token leaves the stored state untouched.
         if (informationDict.ContainsKey("access_token"))
         {
             accessToken = (string)informationDict["access_token"];
@@ -256,10 +255,9 @@ public class AltitudePlatformMgr : MonoBehaviour
         if (PlayerPrefs.GetInt(PlatformPrefsTypes.AccessTokenState, (int)AccessTokenState.FirstRun) != (int)AccessTokenState.AccessTokenValid)
         {
             PlayerPrefs.SetInt(PlatformPrefsTypes.AccessTokenState, (int)AccessTokenState.AcessTokenBeingRetrieved);
-            ApiGetAccessToken();
-            // The loop exits only when ParseAccessToken writes AccessTokenValid; a failed or
-            // unparsable response leaves the state at AcessTokenBeingRetrieved, so this polls
-            // every 3 seconds with no upper bound.
+            ApiGetAccessToken(valid => { if (!valid) PlayerPrefs.SetInt(PlatformPrefsTypes.AccessTokenState, (int)AccessTokenState.AccessTokenInvalid); });
+            // The loop exits when ParseAccessToken writes AccessTokenValid, or when a failed or
+            // unparsable response marks the token invalid.
             while (PlayerPrefs.GetInt(PlatformPrefsTypes.AccessTokenState) == (int)AccessTokenState.AcessTokenBeingRetrieved)
             {
                 yield return new WaitForSeconds(3);
@@ -413,15 +411,13 @@ public class AltitudePlatformMgr : MonoBehaviour
     IEnumerator SendAPIRequest(HTTP.Request request, bool waitForEnd, Action<HTTP.Request> callback)
     {
         float startTime = Time.time;
-        // Sends apiRequest rather than the request parameter; they are the same object unless
-        // another CallApiRequest has replaced apiRequest meanwhile.
-        apiRequest.Send();
+        request.Send();
 
         while (!request.isDone)
         {
             if (Time.time - startTime >= AltitudePlatformConfig.Instance.timeoutInSeconds)
             {
-                lastRequest = apiRequest;
+                lastRequest = request;
 
                 if (waitForEnd)
                     hasPendingRequest = false;
@@ -435,7 +431,7 @@ public class AltitudePlatformMgr : MonoBehaviour
             yield return null;
         }
 
-        lastRequest = apiRequest;
+        lastRequest = request;
 
         if (waitForEnd)
             hasPendingRequest = false;

@@ -32,5 +32,6 @@ public class Test : MonoBehaviour
         }
         Debug.Log("image loaded");
         www.LoadImageIntoTexture(texture);
+        www.Dispose();
     }
 }

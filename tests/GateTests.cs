@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using M3;
 using PlatformServer;
@@ -170,8 +171,10 @@ namespace Tests
 			Until(() => verified != null);
 
 			AltitudePlatformMgr.SyncResponse? synced = null;
+			IList<PlatformNotification> notifications = null;
 			mgr.ApiPostPlayer(Min, "{\"coins\":5}", s => synced = s);
-			Until(() => synced != null);
+			mgr.ApiGetNotifications(Min, n => notifications = n);	// overlaps the post: each callback reads its own reply
+			Until(() => synced != null && notifications != null);
 			Assert.Equal(AltitudePlatformMgr.SyncResponse.GameDataSuccess, synced);
 			Assert.Equal("{\"coins\":5}", Server.GetGameData(Min));
 

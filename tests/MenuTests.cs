@@ -99,8 +99,9 @@ namespace Tests
 			NewPlayer().OnPlayClick();
 			Player player = Player.GetInstance();
 			player.SetHasSeenTutorial(true);
-			Engine.Frame();
 			UIBoostSelector boosts = Get<UIBoostSelector>("UIBoostSelector");
+			boosts.powerUpToggle = null;	// a scene may leave a boost out
+			Engine.Frame();
 			Assert.Equal(BoostConfig.GetCost(BoostType.Powerup).ToString(), boosts.powerUpCostText.text);
 			boosts.shuffleToggle.isOn = true;
 			boosts.extraTimeToggle.isOn = true;

@@ -33,17 +33,19 @@ namespace Tests
 			Assert.Equal(localNewer ? 111 : 222, player.GetCoins());
 		}
 
-		[Fact]
-		public void TutorialCoinsAddToTheServerSave()
+		[Theory]
+		[InlineData("{\"coins\":222,\"lastSaveTime\":\"1\"}", 222 + 300)]
+		[InlineData("{}", 300)]	// the server never saved: the local save is loaded, its coins once
+		public void TutorialCoinsAddToTheServerSave(string serverSave, int coins)
 		{
 			Player player = Verified();
 			player.SetHasSeenTutorial(false);
 			Load(player);
 			player.SetCoins(300);
 			player.SetHasSeenTutorial(true);
-			Server.SetGameData(Min, "{\"coins\":222,\"lastSaveTime\":\"1\"}");
+			Server.SetGameData(Min, serverSave);
 			Load(player);
-			Assert.Equal(222 + 300, player.GetCoins());
+			Assert.Equal(coins, player.GetCoins());
 			Assert.False(player.GetIsTutorialLoaded());
 		}
 
@@ -118,16 +120,19 @@ namespace Tests
 			int coins = Server.AddNotification(Min, "currency_reward", "Coins", attachmentCode: "coins", attachmentQuantity: 40);
 			int gems = Server.AddNotification(Min, "currency_reward", "Gems", attachmentCode: "gems", attachmentQuantity: 3);
 			int news = Server.AddNotification(Min, "announcement", "News");
+			int hat = Server.AddNotification(Min, "item_reward", "Hat", attachmentCode: "acc_hat");
 			Server.AddNotification(Min, "announcement", "Stays");
 			int coinsBefore = player.GetCoins(), gemsBefore = player.GetGems();
 			Inbox(player);
 			Tap("Coins", true);
 			Tap("News", false);
 			Tap("Gems", true);
+			Tap("Hat", true);
+			Assert.True(player.OwnsStoreItem("acc_hat"));
 			Assert.Equal((coinsBefore + 40, gemsBefore + 3), (player.GetCoins(), player.GetGems()));
 			JsonArray audit = (JsonArray)JsonNode.Parse(Game.GetAuditMgr().GetData());
 			Assert.Equal(new[] { "Coin 40", "Gem 3" }, audit.Select(e => (string)e["item"] + " " + (int)e["amount"]));
-			Assert.Equal(new[] { coins, gems, news }, Server.GetReadNotifications(Min));
+			Assert.Equal(new[] { coins, gems, news, hat }, Server.GetReadNotifications(Min));
 			Assert.Equal("Stays", Assert.Single(player.GetNotifications()).message);
 		}
 

@@ -239,22 +239,34 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(SubscriptionState.None, false)]
-		[InlineData(SubscriptionState.Subscribed, true)]
-		public void BoxGivesTheRealPrizeOrMarksAnUnsubscribedSessionBad(SubscriptionState state, bool real)
+		[InlineData(SubscriptionState.None, false, 1)]
+		[InlineData(SubscriptionState.Subscribed, true, 1)]
+		[InlineData(SubscriptionState.Subscribed, true, 2)]	// the first box of the two gave a configured reward
+		public void BoxGivesTheRealPrizeOrMarksAnUnsubscribedSessionBad(SubscriptionState state, bool real, int boxes)
 		{
 			Open(state: state);
-			Server.SetMysteryBoxReal(Min, real);
-			Me.SetEnergy(0);	// room for an energy reward
-			int purse = Purse();
-			Game.GetUIMgr().Show("UIMysteryBox");
-			Get<UIMysteryBox>("UIMysteryBox").OnMysteryBoxOpened();
-			Engine.Skip(5);
-			Until(() => Showing("UIMysteryBoxResult"));
+			MysteryBoxConfig config = MysteryBoxConfig.Instance;
+			GameObject prize = new GameObject("Prize");
+			prize.SetActive(false);
+			foreach (MysteryBoxConfig.Reward reward in config.rewards)
+				reward.prizePrefab = prize;
+			config.realWorldReward.prizePrefab = prize;
 			UIMysteryBoxResult result = Get<UIMysteryBoxResult>("UIMysteryBoxResult");
-			Assert.Equal(real ? MysteryBoxConfig.Instance.realWorldReward.prizeText : result.rewardToDisplay.prizeText, result.prizeText.text);
-			Assert.Equal(!real, Me.GetIsBadSession());
-			Assert.Equal(real, purse == Purse());
+			for (int box = 1; box <= boxes; box++)
+			{
+				Server.SetMysteryBoxReal(Min, real && box == boxes);
+				Me.SetEnergy(0);	// room for an energy reward
+				int purse = Purse();
+				Game.GetUIMgr().HideAllUI();
+				Game.GetUIMgr().Show("UIMysteryBox");
+				Get<UIMysteryBox>("UIMysteryBox").OnMysteryBoxOpened();
+				Engine.Skip(5);
+				Until(() => Showing("UIMysteryBoxResult"));
+				Assert.Equal(!real, Me.GetIsBadSession());
+				Assert.Equal(real && box == boxes, purse == Purse());
+			}
+			Assert.Equal(real ? config.realWorldReward.prizeText : result.rewardToDisplay.prizeText, result.prizeText.text);
+			Assert.Equal(1, result.prizeContainer.transform.childCount);
 			result.OnContinueClick();
 			Assert.True(Showing(real ? "UIRatingsPrompt" : "UIGameOver"));
 		}

@@ -82,6 +82,18 @@ namespace Tests
 			Assert.Equal(served.Length > 0, Get<UILoading>("UILoading").adSpace.color.a > 0);
 		}
 
+		[Fact]
+		public void AnImageThatFailsToDownloadIsNotSavedAsABanner()
+		{
+			Server.SetAds(new PlatformServer.Ad("loading1", "ad1.jpg", "https://example.com/ad1"), new PlatformServer.Ad("loading2", "gone/ad2.jpg", "https://example.com/ad2"));
+			Start();
+			Assert.Equal(new[] { "ad1.jpg" }, Directory.GetFiles(AdsDir, "*.jpg").Select(Path.GetFileName));
+			Restart();
+			int before = Server.Requests.Count;
+			Start();
+			Assert.Equal(new[] { "/ads/gone/ad2.jpg" }, Server.Requests.Skip(before).Where(r => r.Path.StartsWith("/ads/")).Select(r => r.Path));	// the same mapping asks again for what it lacks
+		}
+
 		/// <summary>The names of the clips the AudioSources played.</summary>
 		static IEnumerable<string> Played()
 		{

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using M3;
 using PRITANEX;
 using Start;
@@ -42,11 +43,19 @@ namespace Tests
 			Assert.NotNull(GameObject.Find("[CheatListener]"));
 		}
 
-		[Fact]
-		public void NoServerShowsNoNetAndRetryGoesOnOnceItAnswers()
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]	// the token is granted, then the version check finds no server
+		public void NoServerShowsNoNetAndRetryRunsTheStartUpOnceItAnswers(bool tokenGranted)
 		{
-			AltitudePlatformConfig.Instance.ActiveDetails.altitudeURL = ClosedUrl();
+			if (!tokenGranted)
+				AltitudePlatformConfig.Instance.ActiveDetails.altitudeURL = ClosedUrl();
 			Splash();
+			if (tokenGranted)
+			{
+				SpinWait.SpinUntil(() => HTTP.Request.Pending == 0);
+				AltitudePlatformMgr.Instance.altitudeURL = ClosedUrl();
+			}
 			Until(() => Showing("UINoNet"));
 			UINoNet noNet = Get<UINoNet>("UINoNet");
 			noNet.OnRetryClick();
@@ -55,6 +64,7 @@ namespace Tests
 			AltitudePlatformMgr.Instance.altitudeURL = Server.BaseUrl;
 			noNet.OnRetryClick();
 			Until(() => Showing("UIRegisterGate"));
+			Assert.Equal(new[] { 1, 1 }, new[] { Sent("/check_version/"), Sent("/settings/default/") });
 		}
 
 		[Fact]

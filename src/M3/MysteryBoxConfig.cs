@@ -92,7 +92,7 @@ namespace M3
 
 			// Picks an integer in [0, totalWeight); with weights 1 and 3 the values 0 give the
 			// first reward and 1 to 3 the second.
-			int rand = Mathf.FloorToInt(UnityEngine.Random.value * totalWeight);
+			int rand = UnityEngine.Random.Range(0, totalWeight);
 
 			for (int i = 0; i < length; i++)
 			{

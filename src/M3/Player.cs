@@ -198,8 +198,9 @@ namespace M3
                         if(localHighScore > (int)highScore)
                             highScore = localHighScore;
                         
-                        // save off the tutorial coins
-                        coins = (int)coins + localCoins;
+                        // save off the tutorial coins; a local save loaded above holds them already
+                        if (serverLastSaveTime != 0)
+                            coins = (int)coins + localCoins;
                         
                         // we're done gathering the tutorial data, so we can do normal loads
                         isTutorialDataLoaded = false;
@@ -533,10 +534,11 @@ namespace M3
                 defaultStoreItemsOwnedCopy = defaultStoreItemsOwned;
 
             // Walks backwards, so the owned list ends up in reverse of the saved order. It is
-            // appended to, not cleared.
+            // appended to, not cleared; items already owned are not added again.
             for (int i = defaultStoreItemsOwnedCopy.Count - 1; i >= 0; --i)
             {
-                storeItemsOwned.Add((string)defaultStoreItemsOwnedCopy[i]);
+                if (!OwnsStoreItem((string)defaultStoreItemsOwnedCopy[i]))
+                    storeItemsOwned.Add((string)defaultStoreItemsOwnedCopy[i]);
             }
             
 

@@ -68,11 +68,12 @@ namespace M3
 			int commonParts = 0;
 			int tutorialLen = tutorialParts.Length;
 			int pathLen = pathParts.Length;
-			// Counts every index where the parts match, not just a leading run, so a later match
-			// still counts as shared.
+			// Counts the leading run of matching parts only.
 			for( int i = 0 ; i < tutorialLen && i < pathLen ; ++i )
 				if( tutorialParts[i] == pathParts[i] )
 					commonParts++;
+				else
+					break;
 
 			// search in the tutorial's root
 			Transform parent = tutorialRoot.transform;

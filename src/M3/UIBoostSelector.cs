@@ -166,11 +166,11 @@ namespace M3
 			}
 
 			boostCost = 0;
-			if( shuffleToggle.isOn )
+			if( shuffleToggle != null && shuffleToggle.isOn )
 				boostCost += BoostConfig.GetCost( BoostType.Shuffle );
-			if( extraTimeToggle.isOn )
+			if( extraTimeToggle != null && extraTimeToggle.isOn )
 				boostCost += BoostConfig.GetCost( BoostType.ExtraTime );
-			if( powerUpToggle.isOn )
+			if( powerUpToggle != null && powerUpToggle.isOn )
 				boostCost += BoostConfig.GetCost( BoostType.Powerup );
 
 			// this is so the coins are animated

@@ -136,8 +136,7 @@ public class UIHud : UIM3
 
     void Update()
     {
-        // timeProgressBar is used here with no null check, unlike in OnTimeChanged.
-        Animator animator = timeProgressBar.GetComponent<Animator>();
+        Animator animator = timeProgressBar != null ? timeProgressBar.GetComponent<Animator>() : null;
         if (timeTracker != null && timeTracker.gameObject.activeInHierarchy && animator != null)
         {
             animator.SetFloat("SecondsLeft", timeTracker.GetRemainingTime());

@@ -99,9 +99,8 @@ public class UIInbox : UIM3
     {
         if (noMessagesIndicator != null)
         {
-            // childCount includes hidden rows, so the indicator only shows when the container has
-            // no children at all.
-            noMessagesIndicator.SetActive(messageContainer.childCount == 0);
+            // Hidden rows do not count, so the indicator shows once no row is shown.
+            noMessagesIndicator.SetActive(!inboxMessageObjects.Exists(row => row != null && row.activeSelf));
         }
     }
 }

@@ -136,8 +136,7 @@ public class UIInboxMessage : MonoBehaviour
 
         Player player = Player.GetInstance();
 
-        // Only "gems" and "coins" give anything; any other code, including item rewards, grants
-        // nothing before the message is removed.
+        // "gems" and "coins" give currency; an item reward's code names the store item it gives.
         switch (notification.attachmentCode)
         {
             case "gems":
@@ -149,6 +148,11 @@ public class UIInboxMessage : MonoBehaviour
             case "coins":
                 player.AddCoins(notification.attachmentAmount);
                 Game.GetAuditMgr().Log(notification.attachmentAmount, player.GetCoins(), AuditItemCode.Coin, AuditEventCode.CurrencyAttachment);
+                break;
+
+            default:
+                if (notification.type == PlatformNotification.Type.ItemReward)
+                    player.GiveStoreItem(notification.attachmentCode);
                 break;
         }
 

@@ -47,6 +47,11 @@ public class UIMysteryBox : UIM3
                 mysteryBoxResultUI.rewardToDisplay = reward;
             }
         }
+        else if ( mysteryBoxResultUI != null )
+        {
+            // A real-world prize: no reward left from an earlier box.
+            mysteryBoxResultUI.rewardToDisplay = null;
+        }
 
         // Mark the session as bad if the player is not subscribed.
         if ((response & AltitudePlatformMgr.MysteryBoxResponse.Subbed) == 0)

@@ -21,6 +21,8 @@ public class UIMysteryBoxResult : UIM3
     [HideInInspector]
     public MysteryBoxConfig.Reward rewardToDisplay;
 
+    GameObject spawnedPrize;
+
     /// <summary>
     /// Clear on click.
     /// </summary>
@@ -113,6 +115,12 @@ public class UIMysteryBoxResult : UIM3
 
     void SpawnPrizePrefab(GameObject prefab)
     {
+        // The prize shown last time goes first.
+        if (spawnedPrize != null)
+        {
+            Destroy(spawnedPrize);
+        }
+
         if (null == prizeContainer || null == prefab)
         {
             return;
@@ -120,9 +128,9 @@ public class UIMysteryBoxResult : UIM3
 
         GameObject newObject = Instantiate(prefab,
             Vector3.zero, Quaternion.identity) as GameObject;
-        // worldPositionStays is false so the prize keeps its prefab layout inside the container;
-        // earlier prizes are not removed.
+        // worldPositionStays is false so the prize keeps its prefab layout inside the container.
         newObject.transform.SetParent(prizeContainer.transform, false);
+        spawnedPrize = newObject;
     }
 }
 } /* namespace M3 */

@@ -17,7 +17,7 @@ public class UINoNet : UIM3
     {
         if ( isSuccess )
         {
-            // In the editor, editorSkipsLogin skips Facebook setup and goes straight to Loading.
+            // In the editor, editorSkipsLogin skips Facebook setup and goes straight back to the splash.
             if ( Application.isEditor && FacebookConfig.GetInstance().editorSkipsLogin )
             {
                 SwitchState();
@@ -35,9 +35,13 @@ public class UINoNet : UIM3
         }
     }
 
+    /// <summary>
+    /// The splash loaded again runs the whole start-up chain (version check, settings and ads,
+    /// sync) before it goes on to Loading.
+    /// </summary>
     void SwitchState()
     {
-        Game.GetGameStateMgr().SetNextState("Loading");
+        Game.GetSceneMgr().Load("Splash");
     }
 }
 } /* namespace M3 */

@@ -31,7 +31,7 @@ namespace M3
 
         /// <summary>
         /// Startup chain, in order: access token, version check, settings, ads, Facebook, player
-        /// sync, then the "Loading" state. A token or sync failure shows UINoNet.
+        /// sync, then the "Loading" state. A token, version check or sync failure shows UINoNet.
         /// </summary>
         public void OnSplashAnimDone()
         {
@@ -82,11 +82,11 @@ namespace M3
         {
             switch (response)
             {
-                // Retries at once with no delay or limit, so a server that keeps failing keeps the
-                // player on the loading screen.
+                // A failed check shows UINoNet, as a failed token does; its retry runs the chain again.
                 case AltitudePlatformMgr.CheckVersionResponse.Failed:
                     {
-                        this.CheckForUpdate();
+                        Game.GetUIMgr().Hide("UILoading");
+                        Game.GetUIMgr().Show("UINoNet");
                         break;
                     }
 

@@ -382,9 +382,8 @@ namespace M3
             int screenWidth = Screen.width;
             int screenHeight = Screen.height;
 
-            // The texture is made once, at the screen size at the time. If the screen size changes
-            // later, the read area and the texture no longer match.
-            if (null == this.texture)
+            // The texture is made again whenever the screen size has changed since the last photo.
+            if (null == this.texture || this.texture.width != screenWidth || this.texture.height != screenHeight)
             {
                 this.texture = new Texture2D(screenWidth, screenHeight, TextureFormat.RGB24, false);
             }
@@ -534,8 +533,7 @@ namespace M3
             
                 if (this.purchaseVOs != null && this.purchaseVOs.Length > 0)
                 {
-                    // Random.value can be exactly 1.0, and then this index equals Length.
-                    int randomIndex = (int)(UnityEngine.Random.value * purchaseVOs.Length);
+                    int randomIndex = UnityEngine.Random.Range(0, purchaseVOs.Length);
                     Altitude.Game.InfoClip vo = this.purchaseVOs[randomIndex];
                     Game.GetAudioMgr().PlaySFX(vo, 1.0f);
                 }

@@ -122,9 +122,7 @@ namespace PRITANEX
                 return null;
             }
 
-            // Random.value can equal 1, which makes the index equal the length and read past the
-            // end.
-            int index = (int)(Random.value * matchSFX.Length);
+            int index = Random.Range(0, matchSFX.Length);
             return matchSFX[index];
         }
 
