@@ -1,4 +1,4 @@
-// J23: the helper components, each run on objects built for it.
+// The helper components, each run on objects built for it.
 using System.Linq;
 using M3;
 using PRITANEX;

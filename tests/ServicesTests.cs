@@ -1,4 +1,4 @@
-// Loading-screen ads, audio, analytics and audit, cheats (J19-J22).
+// Loading-screen ads, audio, analytics and audit, cheats.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// J16 (store and doll) and J17's store part (photo share), on a Menu scene holding the store as the scene would.
+// The store and doll, and the store's photo share, on a Menu scene holding the store as the scene would.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// J18: the tutorials of TutorialConfig, run by TutorialMgr on the objects the scenes would hold.
+// The tutorials of TutorialConfig, run by TutorialMgr on the objects the scenes would hold.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
