@@ -31,23 +31,23 @@ public class AdsMgr {
 		imageRedirectMap = new Dictionary<string, string>();
 		// Holds full paths; referenced files are taken out, and the leftovers are only logged
 		// here, never deleted.
-		HashSet<string> removeFiles = new HashSet<string>(Directory.GetFiles(GetDirPath()));	// Scans the current contents of the dir
+		HashSet<string> unreferencedFiles = new HashSet<string>(Directory.GetFiles(GetDirPath()));	// Scans the current contents of the dir
 		
 		foreach( string key in mapping.Keys) {
 			if( mapping[key] is IList ) {
 				foreach( Dictionary<string, object> pair in (IList) mapping[key]) {
-					removeFiles.Remove( GetFilePath((string) pair["image_url"]) );
+					unreferencedFiles.Remove( GetFilePath((string) pair["image_url"]) );
 					AddImage(pair);
 				}
 			} else if (mapping[key] is Dictionary<string, object>) {
 				Dictionary<string, object> pair = (Dictionary<string, object>) mapping[key];
-				removeFiles.Remove( GetFilePath((string) pair["image_url"]) );
+				unreferencedFiles.Remove( GetFilePath((string) pair["image_url"]) );
 				AddImage(pair);
 			} else
 				Debug.LogWarning("unexpected type: "+mapping[key].GetType());
 		}
 		
-		foreach (string file in removeFiles)
+		foreach (string file in unreferencedFiles)
 			Debug.Log("file: "+file+" exists but is no longer referenced in the JSON.");
 
 		// The key order here sets the rotation order used by NextAd and CurrentAdLink.
@@ -221,18 +221,17 @@ public class AdsMgr {
 		current %= filenames.Count;
 		
 		string filePath = GetFilePath( filenames[current] );
-		Texture2D tex = null;
 		if (!File.Exists (filePath))
 			return null;
 
-		Sprite sp = null;
-		Texture2D remTex = LoadTexture( filePath );
-		if (remTex != null) {
-			Debug.Log ("tex width = " + remTex.width + " height = " + remTex.height );
-			sp = Sprite.Create( remTex, new Rect(0, 0, remTex.width, remTex.height), new Vector2(.5f, .5f) );
+		Sprite sprite = null;
+		Texture2D texture = LoadTexture( filePath );
+		if (texture != null) {
+			Debug.Log ("tex width = " + texture.width + " height = " + texture.height );
+			sprite = Sprite.Create( texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f) );
 		}
 
-		return sp;
+		return sprite;
 	}
 	
 

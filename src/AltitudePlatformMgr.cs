@@ -209,8 +209,7 @@ public class AltitudePlatformMgr : MonoBehaviour
             bool valid = false;
             if(r != null && r.response != null)
             {
-                string jsonString = r.response.Text;
-                valid = ParseAccessToken(jsonString);
+                valid = ParseAccessToken(r.response.Text);
             }
 
             hasPendingAccessTokenRequest = false;
@@ -487,16 +486,16 @@ public class AltitudePlatformMgr : MonoBehaviour
 
             // Any failure or non-200 status is reported as Timeout; only a 200 reply can give
             // Valid or Invalid.
-            if (request == null || request.response == null || request.response.status != 200)
+            if (request == null || request.response == null || request.response.status != (int)HTTP.StatusCode.OK)
             {
                 if (callback != null)
                     callback(VerifyResponse.Timeout);
                 return;
             }
             HTTP.Response response = request.response;
-            IDictionary resposeDict = Json.Deserialize(response.Text) as IDictionary;
+            IDictionary responseDict = Json.Deserialize(response.Text) as IDictionary;
 
-            bool isValid = (bool)resposeDict["is_valid"];
+            bool isValid = (bool)responseDict["is_valid"];
 
             if (!isValid)
             {
@@ -507,7 +506,7 @@ public class AltitudePlatformMgr : MonoBehaviour
 
             // A valid code is the only place a session id is received; it is saved so later
             // launches can reload it.
-            sessionId = (string)resposeDict["session_id"];
+            sessionId = (string)responseDict["session_id"];
             sessionIdRetrieved = true;
             PlayerPrefs.SetString(PlatformPrefsTypes.SessionID, sessionId);
 
@@ -702,9 +701,9 @@ public class AltitudePlatformMgr : MonoBehaviour
             }
 
             HTTP.Response response = request.response;
-            Dictionary<string, object> resposeDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
-            bool isSubscribed = resposeDict.ContainsKey("is_subscribed") ? (bool)resposeDict["is_subscribed"] : false;
-            bool isReal = resposeDict.ContainsKey("is_real") ? (bool)resposeDict["is_real"] : false;
+            Dictionary<string, object> responseDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
+            bool isSubscribed = responseDict.ContainsKey("is_subscribed") ? (bool)responseDict["is_subscribed"] : false;
+            bool isReal = responseDict.ContainsKey("is_real") ? (bool)responseDict["is_real"] : false;
 
             MysteryBoxResponse mysteryBoxResponse = MysteryBoxResponse.None;
             // Both bits can be set, e.g. subscribed and real gives Real|Subbed (value 3).
@@ -746,14 +745,14 @@ public class AltitudePlatformMgr : MonoBehaviour
             }
 
             HTTP.Response response = request.response;
-            Dictionary<string, object> resposeDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
-            string serverTime = GetDictVal<string>(resposeDict, "server_time", null);
+            Dictionary<string, object> responseDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
+            string serverTime = GetDictVal<string>(responseDict, "server_time", null);
             // Times are parsed with Convert.ToDateTime under the device's current culture; a null
             // server_time becomes DateTime.MinValue.
             DateTime svrTime = Convert.ToDateTime(serverTime);
             // Local retrieval time is stored with each notification next to the server time.
             DateTime retTime = DateTime.Now;
-            List<object> notificationList = (List<object>)resposeDict["notifications"];
+            List<object> notificationList = (List<object>)responseDict["notifications"];
             IList<PlatformNotification> notifications = new List<PlatformNotification>();
             foreach(object notificationItem in notificationList)
             {
@@ -816,8 +815,8 @@ public class AltitudePlatformMgr : MonoBehaviour
             }
 
             HTTP.Response response = request.response;
-            IDictionary resposeDict = Json.Deserialize(response.Text) as IDictionary;
-            IDictionary readNotifs = resposeDict["read_notifs"] as IDictionary;
+            IDictionary responseDict = Json.Deserialize(response.Text) as IDictionary;
+            IDictionary readNotifs = responseDict["read_notifs"] as IDictionary;
             bool success = (bool)readNotifs["success"];
 
             if (callback != null)
@@ -860,8 +859,8 @@ public class AltitudePlatformMgr : MonoBehaviour
             }
 
             HTTP.Response response = request.response;
-            IDictionary resposeDict = Json.Deserialize(response.Text) as IDictionary;
-            IDictionary gameData = resposeDict["game_data"] as IDictionary;
+            IDictionary responseDict = Json.Deserialize(response.Text) as IDictionary;
+            IDictionary gameData = responseDict["game_data"] as IDictionary;
 
             if (successCallback != null)
                 successCallback(gameData);
@@ -901,9 +900,9 @@ public class AltitudePlatformMgr : MonoBehaviour
             HTTP.Response response = request.response;
             SyncResponse syncResponse = SyncResponse.None;
 
-            Dictionary<string, object> resposeDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
+            Dictionary<string, object> responseDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
 
-            Dictionary<string, object> gameDataResponse = GetDictVal<Dictionary<string, object>>(resposeDict, "game_data");
+            Dictionary<string, object> gameDataResponse = GetDictVal<Dictionary<string, object>>(responseDict, "game_data");
             // A missing block counts as failure for that part, so a partial success sets only one
             // flag.
             bool gameDataResult = gameDataResponse != null && GetDictVal<bool>(gameDataResponse, "success");
@@ -912,7 +911,7 @@ public class AltitudePlatformMgr : MonoBehaviour
                 syncResponse |= SyncResponse.GameDataSuccess;
             }
 
-            Dictionary<string, object> auditLogResponse = GetDictVal<Dictionary<string, object>>(resposeDict, "audit_log");
+            Dictionary<string, object> auditLogResponse = GetDictVal<Dictionary<string, object>>(responseDict, "audit_log");
             bool auditLogResult = auditLogResponse != null && GetDictVal<bool>(auditLogResponse, "success");
             if(auditLogResult)
                 syncResponse |= SyncResponse.AuditLogSuccess;
@@ -940,9 +939,9 @@ public class AltitudePlatformMgr : MonoBehaviour
             }
 
             HTTP.Response response = request.response;
-            Dictionary<string, object> resposeDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
+            Dictionary<string, object> responseDict = (Dictionary<string, object>)Json.Deserialize(response.Text);
 
-            bool isCompatible = GetDictVal<bool>(resposeDict, "is_compatible");
+            bool isCompatible = GetDictVal<bool>(responseDict, "is_compatible");
             if (callback != null)
                 callback(isCompatible ? CheckVersionResponse.UpToDate : CheckVersionResponse.NeedsUpdate);
         };
@@ -992,8 +991,7 @@ public class AltitudePlatformMgr : MonoBehaviour
         }
 
         // A direct cast: it throws if the stored value has a different runtime type than T.
-        T value = (T)source[key];
-        return value;
+        return (T)source[key];
     }
 
 }

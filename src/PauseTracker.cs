@@ -50,7 +50,7 @@ public class PauseTracker {
 
 		this.isPaused = value;
 
-		if(this.isPaused == true) {
+		if(this.isPaused) {
 			if (Paused != null) {
 				Paused();
 			}

@@ -22,17 +22,17 @@ public class UILoading : UIWindow
     {
         // The ad shown changes each time the loading screen gains focus.
         Debug.LogWarning("Call AdsMgr.NextAd() here.");
-        Sprite s = AdsMgr.NextAd(adSpace);
-        if(s == null)
+        Sprite adSprite = AdsMgr.NextAd(adSpace);
+        if(adSprite == null)
         {
             // With no ad, the image is made fully transparent instead of being disabled, so it
             // still takes up space and can still be tapped.
             adSpace.color = new Color(adSpace.color.r, adSpace.color.g, adSpace.color.b, 0.0f);
-            Debug.Log("s is null");
+            Debug.Log("adSprite is null");
             return;
         }
-        Debug.Log("s is not null! = " + s.ToString());
-        adSpace.sprite = s;
+        Debug.Log("adSprite is not null! = " + adSprite.ToString());
+        adSpace.sprite = adSprite;
         // Unity Color channels range from 0 to 1, so 255 is clamped to fully opaque.
         adSpace.color = new Color(adSpace.color.r, adSpace.color.g, adSpace.color.b, 255.0f);
     }

@@ -12,8 +12,7 @@ public class VersionText : MonoBehaviour
 	{
 		if( text != null )
 		{
-			string version = BundleInfo.Version;
-			text.text = string.Format("ver {0}", version);
+			text.text = string.Format("ver {0}", BundleInfo.Version);
 		}
 
 	}
