@@ -55,8 +55,7 @@ namespace M3
         public bool gatesChecked = false;
         
         /// <summary>
-        /// SecureInt converts to and from int, so the (int) casts below compare and add plain
-        /// values.
+        /// SecureInt converts to and from int, so these compare and add as plain values.
         /// </summary>
         private SecureInt coins = 0;
         private SecureInt energy = 0;
@@ -170,13 +169,13 @@ namespace M3
                 if (serverGameData != null)
                 {
                     long serverLastSaveTime = long.Parse(
-                        SaveUtil.Get(serverGameData, Player.SaveKey.LastSaveTime, "0")
+                        SaveUtil.Get(serverGameData, SaveKey.LastSaveTime, "0")
                     );
                     
                     // With no local save the local time counts as 0, so any server save wins the
                     // comparison below.
                     long localLastSaveTime = localGameData != null ? 
-                        long.Parse(SaveUtil.Get(localGameData, Player.SaveKey.LastSaveTime, "0"))
+                        long.Parse(SaveUtil.Get(localGameData, SaveKey.LastSaveTime, "0"))
                         : 0;
                     
                     // is this player loading the tutorial data? if they are,
@@ -186,21 +185,21 @@ namespace M3
                     {
                         // get the local coins so we can append some tutorial coins
                         // get the local highscore so it is not lost
-                        int localCoins = SaveUtil.Get(localGameData, Player.SaveKey.Coins, 0);
+                        int localCoins = SaveUtil.Get(localGameData, SaveKey.Coins, 0);
                         // SaveUtil.Get is handed a possibly null localGameData here, so on a new
                         // install both values come from its defaults.
-                        int localHighScore = SaveUtil.Get(localGameData, Player.SaveKey.HighScore, 0);
+                        int localHighScore = SaveUtil.Get(localGameData, SaveKey.HighScore, 0);
 
                         // if the server has never saved, use the local data, otherwise the server data
                         LoadDictionary(serverLastSaveTime == 0 ? localGameData : serverGameData);
                         
                         // see above comments
-                        if(localHighScore > (int)highScore)
+                        if(localHighScore > highScore)
                             highScore = localHighScore;
                         
                         // save off the tutorial coins; a local save loaded above holds them already
                         if (serverLastSaveTime != 0)
-                            coins = (int)coins + localCoins;
+                            coins = coins + localCoins;
                         
                         // we're done gathering the tutorial data, so we can do normal loads
                         isTutorialDataLoaded = false;
@@ -232,24 +231,18 @@ namespace M3
                 
                 if (callback != null)
                     callback(LoadResponse.Success);
-                
-                return;
             };
             
             Action onAPIGetFailure = delegate()
             {
                 if (callback != null)
                     callback(LoadResponse.Failure);
-                
-                return;
             };
             
             Action onAPIGetSessionExpired = delegate()
             {
                 if (callback != null)
                     callback(LoadResponse.SessionExpired);
-                
-                return;
             };
             
             // With gates skipped only the local save is read, and a missing save falls back to
@@ -337,12 +330,11 @@ namespace M3
             
             // first check the local save data, because we're going to conditionally do a format check
             IDictionary localGameData = SaveMgr.Load(GetMIN());
-            // The local flag is used here, not the isBadSession field; it holds the value as of
-            // the last save.
-            bool isBadSession = SaveUtil.Get(localGameData, Player.SaveKey.IsBadSession, false);
+            // The flag as of the last local save.
+            bool localIsBadSession = SaveUtil.Get(localGameData, SaveKey.IsBadSession, false);
             string mobileIdentificationNumber = GetMIN();
             
-            if (!isBadSession || mobileIdentificationNumber == null || mobileIdentificationNumber.Length == 0 )
+            if (!localIsBadSession || mobileIdentificationNumber == null || mobileIdentificationNumber.Length == 0 )
             {
                 // if either 1) it's not a bad session (we are connected)
                 // or 2) there is no min (brand new install)
@@ -358,11 +350,11 @@ namespace M3
                 // Treats missing server data like a server that never saved, so any local save
                 // time above 0 triggers a sync.
                 long serverLastSaveTime = long.Parse(
-                    SaveUtil.Get(serverGameData, Player.SaveKey.LastSaveTime, "0")
+                    SaveUtil.Get(serverGameData, SaveKey.LastSaveTime, "0")
                 );
                 
                 long localLastSaveTime = localGameData != null ? 
-                    long.Parse(SaveUtil.Get(localGameData, Player.SaveKey.LastSaveTime, "0"))
+                    long.Parse(SaveUtil.Get(localGameData, SaveKey.LastSaveTime, "0"))
                     : 0;
                 
                 // if the local save is newer than the server save...
@@ -528,29 +520,29 @@ namespace M3
             
             highScore = SaveUtil.Get(dict, SaveKey.HighScore, 0);
             
-            List<object> defaultStoreItemsOwnedCopy = SaveUtil.Get(dict, SaveKey.StoreItemsOwned, defaultStoreItemsOwned);
+            List<object> savedStoreItemsOwned = SaveUtil.Get(dict, SaveKey.StoreItemsOwned, defaultStoreItemsOwned);
 
-            if (defaultStoreItemsOwnedCopy == null)
-                defaultStoreItemsOwnedCopy = defaultStoreItemsOwned;
+            if (savedStoreItemsOwned == null)
+                savedStoreItemsOwned = defaultStoreItemsOwned;
 
             // Walks backwards, so the owned list ends up in reverse of the saved order. It is
             // appended to, not cleared; items already owned are not added again.
-            for (int i = defaultStoreItemsOwnedCopy.Count - 1; i >= 0; --i)
+            for (int i = savedStoreItemsOwned.Count - 1; i >= 0; --i)
             {
-                if (!OwnsStoreItem((string)defaultStoreItemsOwnedCopy[i]))
-                    storeItemsOwned.Add((string)defaultStoreItemsOwnedCopy[i]);
+                if (!OwnsStoreItem((string)savedStoreItemsOwned[i]))
+                    storeItemsOwned.Add((string)savedStoreItemsOwned[i]);
             }
             
 
-            Dictionary<string, object> defaultStoreItemsEquippedCopy = SaveUtil.Get(dict, SaveKey.StoreItemsEquipped, defaultStoreItemsEquipped);
+            Dictionary<string, object> savedStoreItemsEquipped = SaveUtil.Get(dict, SaveKey.StoreItemsEquipped, defaultStoreItemsEquipped);
 
-            if (defaultStoreItemsEquippedCopy == null)
-                defaultStoreItemsEquippedCopy = defaultStoreItemsEquipped;
+            if (savedStoreItemsEquipped == null)
+                savedStoreItemsEquipped = defaultStoreItemsEquipped;
 
-            foreach (KeyValuePair<string, object> kvp in defaultStoreItemsEquippedCopy)
+            foreach (KeyValuePair<string, object> kvp in savedStoreItemsEquipped)
             {
                 // Saved slot keys must parse as integers; anything else throws.
-                int itemId = Int32.Parse(kvp.Key.ToString());
+                int equipmentSlot = Int32.Parse(kvp.Key);
                 string itemValue = kvp.Value != null ? kvp.Value.ToString() : null;
 
                 // An equipped item the player does not own is dropped.
@@ -559,14 +551,14 @@ namespace M3
                 
                 // we can only assign default items to unequippable slots
                 // if a default is missing for a given part, the value is ignored
-                bool isUnequippable = DollConfig.GetInstance().GetPart(itemId).isRemovable;
+                bool isUnequippable = DollConfig.GetInstance().GetPart(equipmentSlot).isRemovable;
 
                 // Only slots that cannot be removed get the default back; a removable slot stays
                 // empty.
                 if (!isUnequippable && itemValue == null && defaultStoreItemsEquipped.ContainsKey(kvp.Key))
                     itemValue = defaultStoreItemsEquipped[kvp.Key].ToString();
 
-                storeItemsEquipped[itemId] = itemValue;
+                storeItemsEquipped[equipmentSlot] = itemValue;
             }
         }
 
@@ -694,7 +686,7 @@ namespace M3
         {
             value = Mathf.Max(value, 0);
             
-            if (value == (int)gems)
+            if (value == gems)
                 return;
             
             gems = value;
@@ -732,7 +724,7 @@ namespace M3
         {
             value = Mathf.Max(value, 0);
             
-            if (value == (int)coins)
+            if (value == coins)
                 return;
             
             coins = value;
@@ -986,11 +978,11 @@ namespace M3
                 bool hasNewNotification = false;
                 foreach (PlatformNotification notification in notificationData)
                 {
-                    DateTime tempTimestamp = Convert.ToDateTime(notification.timestamp);
+                    DateTime notificationTimestamp = Convert.ToDateTime(notification.timestamp);
                     
-                    if (DateTime.Compare(tempTimestamp, runningTimestamp) > 0)
+                    if (DateTime.Compare(notificationTimestamp, runningTimestamp) > 0)
                     {
-                        runningTimestamp = tempTimestamp;
+                        runningTimestamp = notificationTimestamp;
                         // Keeps the raw server string, so the next run parses it again with the
                         // same conversion.
                         lastInboxTimestamp = notification.timestamp;
@@ -1008,8 +1000,6 @@ namespace M3
 
                 if(callback != null)
                     callback(true);
-                
-                return;
             };
 
             AltitudePlatformMgr.Instance.ApiGetNotifications(

@@ -49,7 +49,7 @@ namespace M3
 
                     Game.GetAuditMgr().Log(
                         player.GetEnergy() - energy,
-                        (int)player.GetEnergy(),
+                        player.GetEnergy(),
                         AuditItemCode.Energy,
                         AuditEventCode.EnergyRegen
                     );

@@ -80,8 +80,7 @@ namespace M3
 			// Only ids known when OnEnable ran have a list. A null or unknown id returns null.
 			if(categoryID != null && itemCache.ContainsKey(categoryID))
 			{
-				List<StoreItem> storeItems = itemCache[categoryID];
-				return storeItems ?? null;
+				return itemCache[categoryID];
 			}	
 			return null;
 		}
@@ -97,9 +96,7 @@ namespace M3
 			// rather than null.
 			foreach(StoreCategory category in categories)
 			{
-				string categoryID = category.id;
-				List<StoreItem> categoryItems = new List<StoreItem>();
-				itemCache[categoryID] = categoryItems;
+				itemCache[category.id] = new List<StoreItem>();
 			}
 
 			foreach(StoreItem item in items)

@@ -50,46 +50,46 @@ public class UIInbox : UIM3
         int received = notifications.Count;
         for (int i = 0; i < currentObjectCount || i < received; ++i)
         {
-            PlatformNotification n = null;
+            PlatformNotification notification = null;
             if (i < received)
             {
-                n = notifications[i];
+                notification = notifications[i];
             }
 
-            GameObject o = null;
+            GameObject messageObject = null;
             if (i < currentObjectCount)
             {
-                o = inboxMessageObjects[i];
+                messageObject = inboxMessageObjects[i];
             }
 
-            if (n != null)
+            if (notification != null)
             {
-                if (null == o)
+                if (null == messageObject)
                 {
                     // Destroyed rows were dropped and new rows are added at the end, so row i lines up
                     // with notification i.
-                    o = Instantiate(inboxMessagePrefab) as GameObject;
-                    o.transform.SetParent(messageContainer, false);
-                    inboxMessageObjects.Add(o);
+                    messageObject = Instantiate(inboxMessagePrefab);
+                    messageObject.transform.SetParent(messageContainer, false);
+                    inboxMessageObjects.Add(messageObject);
                 }
                 else
                 {
-                    o.SetActive(true);
+                    messageObject.SetActive(true);
                 }
 
-                UIInboxMessage message = o.GetComponent<UIInboxMessage>();
+                UIInboxMessage message = messageObject.GetComponent<UIInboxMessage>();
                 if (message != null)
                 {
-                    message.notification = n;
+                    message.notification = notification;
                     message.Reload();
                 }
             }
             else
             {
-                if (o != null)
+                if (messageObject != null)
                 {
                     // Hidden rows stay as children of the container and are not destroyed.
-                    o.SetActive(false);
+                    messageObject.SetActive(false);
                 }
             }
         }

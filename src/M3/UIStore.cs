@@ -331,12 +331,12 @@ namespace M3
                 else if (isValid && null == storeItemComponent)
                 {
                     // Create new component
-                    GameObject obj = (GameObject)UnityEngine.Object.Instantiate(this.storeItemPrefab);
+                    GameObject storeItemObject = UnityEngine.Object.Instantiate(this.storeItemPrefab);
                     // worldPositionStays is false, so the new item keeps its prefab layout inside
                     // the scroll content.
-                    obj.transform.SetParent(this.scrollRect.content, false);
+                    storeItemObject.transform.SetParent(this.scrollRect.content, false);
 
-                    storeItemComponent = obj.GetComponent<UIStoreItem>();
+                    storeItemComponent = storeItemObject.GetComponent<UIStoreItem>();
                     storeItemComponent.storeItem = storeItem;
                     storeItemComponent.isSelected = isItemSelected;
                     storeItemComponent.Reload();
@@ -444,8 +444,8 @@ namespace M3
                 if (this.IsItemSelected(storeItemID))
                 {
                     // Item is already selected, so clear selection from customizer.
-                    int id = dollPartOption.dollPartID;
-                    this.dollCustomizer.SetPreviewedItem(id, player.GetEquippedStoreItem(id));
+                    int dollPartID = dollPartOption.dollPartID;
+                    this.dollCustomizer.SetPreviewedItem(dollPartID, player.GetEquippedStoreItem(dollPartID));
                 }
                 else
                 {
@@ -727,8 +727,7 @@ namespace M3
 
         private void Back()
         {
-            Altitude.Game.UIMgr uiMgr = Game.GetUIMgr();
-            uiMgr.Hide("UIStore");
+            Game.GetUIMgr().Hide("UIStore");
         }
     }
 }
