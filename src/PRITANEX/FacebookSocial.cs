@@ -170,22 +170,22 @@ namespace PRITANEX
 
             if (IsLoggedIn())
             {
-                FacebookDelegate onPermissionB = delegate (FBResult result)
+                FacebookDelegate onPermissionAfterLogin = delegate (FBResult result)
                 {
                     if (callback != null)
-                        callback(HasPublishActionsPermission(result, permission));
+                        callback(HasPermission(result, permission));
                 };
 
                 FacebookDelegate onLogin = delegate (FBResult result)
                 {
                     // Permissions are re-read after the extra login because the login result alone
                     // does not say which permissions were granted.
-                    FB.API("me/permissions", HttpMethod.GET, onPermissionB);
+                    FB.API("me/permissions", HttpMethod.GET, onPermissionAfterLogin);
                 };
 
                 FacebookDelegate onPermission = delegate (FBResult result)
                 {
-                    if (HasPublishActionsPermission(result, permission))
+                    if (HasPermission(result, permission))
                     {
                         if (callback != null)
                             callback(true);
@@ -205,7 +205,7 @@ namespace PRITANEX
                 FacebookDelegate onPermission = delegate (FBResult result)
                 {
                     if (callback != null)
-                        callback(HasPublishActionsPermission(result, permission));
+                        callback(HasPermission(result, permission));
                 };
 
                 FacebookDelegate onLogin = delegate (FBResult result)
@@ -228,10 +228,9 @@ namespace PRITANEX
         }
 
         /// <summary>
-        /// Despite its name, this checks whatever permission is passed in, looking for a data row
-        /// whose permission equals it and whose status is granted.
+        /// Looks for a data row whose permission equals the one passed in and whose status is granted.
         /// </summary>
-        private static bool HasPublishActionsPermission(FBResult fbResult, string targetName)
+        private static bool HasPermission(FBResult fbResult, string targetName)
         {
             string error = fbResult.Error;
 
@@ -245,7 +244,7 @@ namespace PRITANEX
             if (json == null || !json.ContainsKey(KEY_DATA))
                 return false;
 
-            string KEY_PERMISSIONS = "permission";
+            string KEY_PERMISSION = "permission";
             string KEY_STATUS = "status";
             string valGRANTED = "granted";
 
@@ -256,13 +255,13 @@ namespace PRITANEX
             foreach (var p in permissions)
             {
                 Dictionary<string, object> row = p as Dictionary<string, object>;
-                if (row == null || !row.ContainsKey(KEY_PERMISSIONS) || !row.ContainsKey(KEY_STATUS))
+                if (row == null || !row.ContainsKey(KEY_PERMISSION) || !row.ContainsKey(KEY_STATUS))
                     continue;
 
-                string type = row[KEY_PERMISSIONS] as string;
+                string permissionName = row[KEY_PERMISSION] as string;
                 string status = row[KEY_STATUS] as string;
 
-                if (targetName.Equals(type) && valGRANTED.Equals(status))
+                if (targetName.Equals(permissionName) && valGRANTED.Equals(status))
                     return true;
             }
             return false;

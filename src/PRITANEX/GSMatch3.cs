@@ -33,9 +33,8 @@ namespace PRITANEX
             PauseTracker.Resume();
 
             Game.GetUIMgr().Show("UIHud");
-            // Despite its name, this is true when the player has NOT yet seen the tutorial.
-            bool hasSeenTutorial = !Player.GetInstance().GetHasSeenTutorial();
-            if (hasSeenTutorial)
+            bool needsTutorial = !Player.GetInstance().GetHasSeenTutorial();
+            if (needsTutorial)
             {
                 Game.GetTutorialMgr().StartTutorial("Control");
                 LevelKickoff kickoff = Object.FindObjectOfType<LevelKickoff>();
@@ -60,7 +59,7 @@ namespace PRITANEX
             GemGrid gemGrid = Object.FindObjectOfType<GemGrid>();
             if (null != gemGrid)
             {
-                if (hasSeenTutorial)
+                if (needsTutorial)
                 {
                     // The tutorial board uses a fixed design from Resources and no mystery boxes.
                     gemGrid.mysteryBoxesToSpawn = 0;

@@ -860,7 +860,7 @@ namespace PRITANEX
             GameObject box = null;
             if (mysteryBoxPrefab != null)
             {
-                box = Instantiate(mysteryBoxPrefab) as GameObject;
+                box = Instantiate(mysteryBoxPrefab);
                 box.transform.SetParent(gem.transform, false);
             }
             mysteryBoxes[gem] = box;

@@ -63,7 +63,7 @@ namespace PRITANEX
 
         GameObject Create(GemType type)
         {
-            GameObject gemObject = Instantiate(type.GetPrefab()) as GameObject;
+            GameObject gemObject = Instantiate(type.GetPrefab());
             gemObject.SetActive(false);
             gemObject.name = type.id;
             gemObject.GetComponent<Gem>().SetType(type);
