@@ -79,20 +79,20 @@ namespace M3
 			Game.GetUIMgr().Show("UILoading");
 			
 			// add boost(s) to game state
-			BoostType boost = 0;
+			BoostType boostsMask = BoostType.None;
 			if( shuffleToggle != null && shuffleToggle.isOn )
-				boost |= BoostType.Shuffle;
+				boostsMask |= BoostType.Shuffle;
 			
 			if( extraTimeToggle != null && extraTimeToggle.isOn )
-				boost |= BoostType.ExtraTime;
+				boostsMask |= BoostType.ExtraTime;
 			
 			if( powerUpToggle != null && powerUpToggle.isOn )
-				boost |= BoostType.Powerup;
+				boostsMask |= BoostType.Powerup;
 		
 			// Boosts reach the next scene on an object that survives the load.
 			GameObject go = new GameObject("Boosts Selected");
 			BoostsSelected boostsSelected = go.AddComponent<BoostsSelected>();
-			boostsSelected.boostsMask = boost;
+			boostsSelected.boostsMask = boostsMask;
 			DontDestroyOnLoad( go );
 
 			Player player = Player.GetInstance();

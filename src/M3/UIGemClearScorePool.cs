@@ -47,7 +47,7 @@ public class UIGemClearScorePool : MonoBehaviour
 
         for (int i = 0; i < preloadCount; ++i)
         {
-            GameObject scoreObject = Instantiate(gemClearScoreTextPrefab) as GameObject;
+            GameObject scoreObject = Instantiate(gemClearScoreTextPrefab);
             // worldPositionStays is false so the object keeps its prefab layout under the pool.
             scoreObject.transform.SetParent(tr, false);
             scoreObject.SetActive(false);
@@ -76,7 +76,7 @@ public class UIGemClearScorePool : MonoBehaviour
         {
             // An object made when the pool is empty has no parent and is not added to the pool
             // until Put is called on it.
-            scoreObject = Instantiate(gemClearScoreTextPrefab) as GameObject;
+            scoreObject = Instantiate(gemClearScoreTextPrefab);
         }
 
         return scoreObject;

@@ -30,9 +30,9 @@ public class UIMysteryBox : UIM3
         // A tutorial always gives the fixed tutorial reward, whatever the server responded.
         if ( Game.GetTutorialMgr().IsTutorialShowing() )
         {
-            MysteryBoxConfig.TutorialReward config = MysteryBoxConfig.Instance.tutorialReward;
-            rewardAmount = config.amount;
-            rewardType = config.currency;
+            MysteryBoxConfig.TutorialReward tutorialReward = MysteryBoxConfig.Instance.tutorialReward;
+            rewardAmount = tutorialReward.amount;
+            rewardType = tutorialReward.currency;
         }
 
         else if ((response & AltitudePlatformMgr.MysteryBoxResponse.Real) == 0)

@@ -36,9 +36,9 @@ public class UIMysteryBoxResult : UIM3
     {
         get
         {
-            bool tutorialWhile = Game.GetTutorialMgr().IsTutorialShowing();
+            bool isTutorialShowing = Game.GetTutorialMgr().IsTutorialShowing();
             // Outside a tutorial, a null rewardToDisplay is what marks a real-world prize.
-            return (!tutorialWhile && null == rewardToDisplay);
+            return (!isTutorialShowing && null == rewardToDisplay);
         }
     }
 

@@ -9,8 +9,6 @@ namespace M3
         public Toggle musicToggle;
         public Toggle sfxToggle;
 
-        public UISettings() {}
-
         /// <summary>
         /// Each time the screen gains focus the toggles are set from the audio manager's current
         /// state, so the switches show the real settings when the screen is reopened.

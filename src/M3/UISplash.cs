@@ -15,8 +15,6 @@ namespace M3
 
         public string appStoreURL;
 
-        public UISplash() {}
-
         public override void Awake()
         {
             base.Awake();
@@ -105,8 +103,6 @@ namespace M3
                         break;
                     }
             }
-
-            return;
         }
 
         /// <summary>

@@ -31,8 +31,7 @@ namespace M3
             Game.GetUIMgr().Show("UILoading");
 
             string code = verificationCodeField.text;
-            AltitudePlatformMgr.Instance.ApiVerifyUser(Player.GetInstance().GetMIN(), code,
-                                                       new System.Action<AltitudePlatformMgr.VerifyResponse>(OnVerifyUser));
+            AltitudePlatformMgr.Instance.ApiVerifyUser(Player.GetInstance().GetMIN(), code, OnVerifyUser);
         }
 
         public void OnTermsClicked()
@@ -80,8 +79,6 @@ namespace M3
             if (!isSuccess)
             {
                 Game.GetUIMgr().Show("UIVcodeTimeout");
-
-                return;
             }
         }
     }
