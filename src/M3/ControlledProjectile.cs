@@ -72,13 +72,13 @@ namespace M3
 				return;
 
 			elapsedTime += Time.deltaTime;
-			float percentage = elapsedTime / duration;
+			float progress = elapsedTime / duration;
 
 			Vector3 result = transform.position;
 			// The curves map progress to a blend factor; with key (0,0) and (1,1) the object
 			// starts at startPosition and ends exactly on endPosition.
-			result.x = Mathf.Lerp(startPosition.x, endPosition.x, curveX.Evaluate(percentage));
-			result.y = Mathf.Lerp(startPosition.y, endPosition.y, curveY.Evaluate(percentage));
+			result.x = Mathf.Lerp(startPosition.x, endPosition.x, curveX.Evaluate(progress));
+			result.y = Mathf.Lerp(startPosition.y, endPosition.y, curveY.Evaluate(progress));
 			result.z = zPosition;
 			transform.position = result;
 
@@ -101,9 +101,9 @@ namespace M3
 			{
 				// Samples progress from 0 up to just below 1, so the preview stops one step short
 				// of the end point.
-				float elapsedTime = 1f / resolution * i;
-				Vector3 result = new Vector3(Mathf.Lerp(startPosition.x, endPosition.x, curveX.Evaluate(elapsedTime)),
-											 Mathf.Lerp(startPosition.y, endPosition.y, curveY.Evaluate(elapsedTime)),
+				float progress = 1f / resolution * i;
+				Vector3 result = new Vector3(Mathf.Lerp(startPosition.x, endPosition.x, curveX.Evaluate(progress)),
+											 Mathf.Lerp(startPosition.y, endPosition.y, curveY.Evaluate(progress)),
 											 zPosition);
 
 				Gizmos.DrawLine(prev, result);

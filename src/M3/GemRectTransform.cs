@@ -41,7 +41,7 @@ namespace M3
 			Vector2 cell0 = rectTransform.offsetMin;
 			transform.position = c1;
 			Vector2 cell1 = rectTransform.offsetMin;
-			Vector2 cell = new Vector2( Mathf.Abs(cell1.x - cell0.x), Mathf.Abs(cell1.y-cell0.y) );
+			Vector2 cellSize = new Vector2( Mathf.Abs(cell1.x - cell0.x), Mathf.Abs(cell1.y-cell0.y) );
 
 			Vector2 v0 = gemGrid.GridToWorldPosition(gridX, gridY);
 			Vector2 v1 = gemGrid.GridToWorldPosition(gridX+gridWidth, gridY+gridHeight);
@@ -49,7 +49,7 @@ namespace M3
 
 			transform.position = vc;
 			// The +1 counts both end cells: width 2 covers three cells.
-			rectTransform.sizeDelta = new Vector2(cell.x*(gridWidth+1), cell.y*(gridHeight+1));		
+			rectTransform.sizeDelta = new Vector2(cellSize.x*(gridWidth+1), cellSize.y*(gridHeight+1));		
 		}
 	}
 }

@@ -132,10 +132,10 @@ namespace M3
 		{
 			// The backward scan in GetChanceToSpawn relies on chances being ascending by
 			// elapsedTime.
-			Array.Sort(chances, SortChances);
+			Array.Sort(chances, CompareChances);
 		}
 
-		private int SortChances(ChanceToSpawn a, ChanceToSpawn b)
+		private int CompareChances(ChanceToSpawn a, ChanceToSpawn b)
 		{
 			return a.elapsedTime.CompareTo(b.elapsedTime);
 		}

@@ -55,11 +55,11 @@ namespace M3
 			MatchAlert currentMatchAlert = null;
 			for(int i=0; i<length; i++)
 			{
-				MatchAlert awardTest = sortedAlerts[i];
-				bool willAward = awardTest.minScore <= score;
-				if(willAward)
+				MatchAlert alertTest = sortedAlerts[i];
+				bool willAlert = alertTest.minScore <= score;
+				if(willAlert)
 				{
-					currentMatchAlert = awardTest;
+					currentMatchAlert = alertTest;
 				}
 				else
 				{

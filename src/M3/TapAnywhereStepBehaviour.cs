@@ -19,7 +19,7 @@ namespace M3
 				Game.GetTutorialMgr().NextStep();
 			}
 			// Latched: once a press is seen, it stays true.
-			wasMousePressed = Input.GetMouseButtonDown(0) ? true : wasMousePressed;
+			wasMousePressed |= Input.GetMouseButtonDown(0);
 			previousTouchCount = Input.touches.Length;
 		}
 	}

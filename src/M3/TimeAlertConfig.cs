@@ -32,12 +32,12 @@ namespace M3
 			TimeAlertConfig instance = GetInstance();
 			instance.RebuildCache();
 
-			TimeAlert[] alerts = instance.alertCache;
-			int count = alerts.Length;
+			TimeAlert[] sortedAlerts = instance.alertCache;
+			int count = sortedAlerts.Length;
 
 			for(int i=0; i<count; i++)
 			{
-				TimeAlert timeAlert = alerts[i];
+				TimeAlert timeAlert = sortedAlerts[i];
 				float time = timeAlert.remainingTime;
 
 				if(previousTime > time && time > nextTime)
