@@ -30,19 +30,19 @@ namespace Tests
 			SlicedOverlay o = new GameObject("Overlay", typeof(RectTransform), typeof(SlicedOverlay)).GetComponent<SlicedOverlay>();
 			((RectTransform)o.transform).sizeDelta = new Vector2(120f, 100f);
 			string[] names = { "SW", "S", "SE", "W", "E", "NW", "N", "NE", "Center" };
-			RectTransform[] s = names.Select(n => Rect(n, o.transform)).ToArray();
-			(o.sliceSW, o.sliceS, o.sliceSE, o.sliceW, o.sliceE, o.sliceNW, o.sliceN, o.sliceNE, o.sliceCenter) = (s[0], s[1], s[2], s[3], s[4], s[5], s[6], s[7], s[8]);
-			s[8].anchorMin = s[8].anchorMax = Vector2.zero;
-			s[8].offsetMin = new Vector2(20f, 30f);
-			s[8].offsetMax = new Vector2(70f, 80f);
+			RectTransform[] slices = names.Select(n => Rect(n, o.transform)).ToArray();
+			(o.sliceSW, o.sliceS, o.sliceSE, o.sliceW, o.sliceE, o.sliceNW, o.sliceN, o.sliceNE, o.sliceCenter) = (slices[0], slices[1], slices[2], slices[3], slices[4], slices[5], slices[6], slices[7], slices[8]);
+			slices[8].anchorMin = slices[8].anchorMax = Vector2.zero;
+			slices[8].offsetMin = new Vector2(20f, 30f);
+			slices[8].offsetMax = new Vector2(70f, 80f);
 			Engine.Frame();
 			// Columns split at x 20 and 70, rows at y 30 and 80.
 			float[] xs = { 0f, 20f, 70f, 120f }, ys = { 0f, 30f, 80f, 100f };
 			int[] col = { 0, 1, 2, 0, 2, 0, 1, 2 }, row = { 0, 0, 0, 1, 1, 2, 2, 2 };
 			for (int i = 0; i < 8; i++)
 			{
-				Assert.Equal(new Vector2(xs[col[i]], ys[row[i]]), s[i].offsetMin);
-				Assert.Equal(new Vector2(xs[col[i] + 1], ys[row[i] + 1]), s[i].offsetMax);
+				Assert.Equal(new Vector2(xs[col[i]], ys[row[i]]), slices[i].offsetMin);
+				Assert.Equal(new Vector2(xs[col[i] + 1], ys[row[i] + 1]), slices[i].offsetMax);
 			}
 		}
 

@@ -50,7 +50,7 @@ namespace Tests
 			foreach (FieldInfo field in typeof(AltitudePlatformConfig).GetFields())
 			{
 				if (field.FieldType == typeof(string))
-					field.SetValue(config, ((string)field.GetValue(config)).Replace("127.0.0.1:8765", "127.0.0.1:" + server.Port));
+					field.SetValue(config, ((string)field.GetValue(config)).Replace("127.0.0.1:" + PlatformServer.Server.DefaultPort, "127.0.0.1:" + server.Port));
 			}
 			config.ActiveDetails.altitudeURL = server.BaseUrl;
 		}

@@ -17,7 +17,7 @@ namespace Tests
 
 		static GemGrid Grid => Match3Scene.Grid;
 		static Gem At(int x, int y) => Grid.GetGem(x, y);
-		static IEnumerable<Gem> Cells() => Enumerable.Range(0, 64).Select(i => At(i % 8, i / 8));
+		static IEnumerable<Gem> Cells() => Enumerable.Range(0, Grid.width * Grid.height).Select(i => At(i % Grid.width, i / Grid.width));
 		static void Settle() => Until(() => !Grid.GetIsBusy());
 		static Player Me => Player.GetInstance();
 		static int Purse() => Me.GetCoins() + Me.GetGems() + Me.GetEnergy();
@@ -217,12 +217,12 @@ namespace Tests
 			for (int i = 0; i < 3; i++, Engine.Frame())
 				Engine.Skip(1);
 			Gem box = Cells().Single(g => g.transform.childCount > 0);
-			int x = box.GetGridX(), y = box.GetGridY(), d = x < 6 ? 1 : -1, z = y > 0 ? y - 1 : 1;
-			string[] rows = new string[8];
-			rows[z] = new string('.', x + 2 * d) + "O";
-			rows[y] = new string('.', Math.Min(x, x + d)) + "OO";
+			int x = box.GetGridX(), y = box.GetGridY(), dx = x < 6 ? 1 : -1, otherRow = y > 0 ? y - 1 : 1;
+			string[] rows = new string[Grid.height];
+			rows[otherRow] = new string('.', x + 2 * dx) + "O";
+			rows[y] = new string('.', Math.Min(x, x + dx)) + "OO";
 			Match3Scene.Paint(rows);
-			Grid.Swap(At(x + 2 * d, y), At(x + 2 * d, z));
+			Grid.Swap(At(x + 2 * dx, y), At(x + 2 * dx, otherRow));
 			Settle();
 			Assert.Equal(1, Grid.GetMysteryBoxesCollected());
 			Match3Scene.EndRound();

@@ -15,6 +15,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
+using StbImageWriteSharp;
 
 namespace PlatformServer
 {
@@ -343,13 +344,13 @@ namespace PlatformServer
 			{
 				case "/services/app01/telcocheck/input":
 					contentType = "text/plain";
-					string n = Param(r.Query, "n");
-					if (n == null)
+					string number = Param(r.Query, "n");
+					if (number == null)
 					{
 						status = 400;
 						return "";
 					}
-					return this.Get(n).Carrier;
+					return this.Get(number).Carrier;
 				case "/services/game/GameController":
 					return this.Redeem(r);
 				case "/services/api/input.jsp":
@@ -370,7 +371,14 @@ namespace PlatformServer
 			{
 				byte[] png;
 				if (!this.images.TryGetValue(seg[1], out png))
-					this.images[seg[1]] = png = Png.Solid(64, 32, 200, 200, 200);
+				{
+					// A blank light-grey 64x32 banner.
+					byte[] pixels = new byte[64 * 32 * 3];
+					Array.Fill(pixels, (byte)200);
+					MemoryStream ms = new MemoryStream();
+					new ImageWriter().WritePng(pixels, 64, 32, ColorComponents.RedGreenBlue, ms);
+					this.images[seg[1]] = png = ms.ToArray();
+				}
 				contentType = "image/png";
 				return png;
 			}

@@ -13,7 +13,6 @@ namespace UnityEngine
 		static int nextId;
 
 		internal bool destroyed;
-		internal bool destroyPending;
 		int instanceId;
 		string objectName;
 

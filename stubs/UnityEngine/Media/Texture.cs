@@ -31,9 +31,9 @@ namespace UnityEngine
 		{
 		}
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
-			this.format = format;
+			this.format = textureFormat;
 			this.Resize(width, height);
 		}
 
